@@ -273,6 +273,7 @@ public class AC2_GameManager : MonoBehaviour
 		
 		if (firstFrame == true)
 		{
+			this.OnLevelStarted_Managers(new AC2_Interface.StartLevelMessage(this.interfaces.CurrentLevel, true));
 			GameObject.FindGameObjectWithTag("Interface").SendMessage("StartInterface");	
 			firstFrame = false;
 		}

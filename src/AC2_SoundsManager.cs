@@ -406,7 +406,7 @@ public class AC2_SoundsManager : MonoBehaviour
 		// Needs objects tagged "GameManagers" and "MainCamera". Update reads gameManager every
 		// frame.
 		gameManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<AC2_GameManager>();
-		fkInterface = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<AC2_Interface>();
+		fkInterface = GameObject.FindGameObjectWithTag("Interface").GetComponent<AC2_Interface>();
 	}
 	
 	protected void Update()
@@ -449,7 +449,7 @@ public class AC2_SoundsManager : MonoBehaviour
 			}
 		}
 		
-		if(gameManager.GameState == AC2_GameManager.GameState.None)
+		if(gameManager.GameState == AC2_GameManager.GameStates.WaitStart)
 		{
 			return;				
 		}

@@ -107,7 +107,7 @@ public class BalanceBar : MonoBehaviour
 		if (GameObject.FindGameObjectWithTag("GameManagers").GetComponent<AC2_GameManager>().GameOverType == AC2_GameManager.GameOverTypes.Timeout) return;
 		// Leaving ends the trick camera only while a special camera is active. In normal or
 		// interpolate mode there is nothing to end.
-		if (cameraManager.CamState!=AC2_CameraManager.CamStates.normal && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate)
+		if (cameraManager.CamState!=AC2_CameraManager.CamStates.follow && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate)
 		{
 			cameraManager.SendMessage("OnEndTrickCamera");
 			other.gameObject.GetComponent<PlayerAnimations>().SendMessage("OnBalanceEnd");

@@ -85,11 +85,12 @@ public class CheatsManager : MonoBehaviour {
 
 		
 		if (Input.GetKeyDown(KeyCode.H)) {
-			GameObject.FindGameObjectWithTag("Interface").SendMessage("ShowMud");
+			GameObject.FindGameObjectWithTag("Interface").SendMessage("ShowMud", 0.5f);
 		}	
 
 		}
 				
 		void Update () {
+			HandleCheats();
 		}
 }

@@ -80,7 +80,7 @@ public class LadderStair : MonoBehaviour
 
 	void OnTriggerExit(Collider other)
 	{
-		if (cameraManager.CamState!=AC2_CameraManager.CamStates.normal && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate && ladderActive)
+		if (cameraManager.CamState!=AC2_CameraManager.CamStates.follow && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate && ladderActive)
 		{
 			cameraManager.SendMessage("OnEndTrickCamera");
 			other.gameObject.GetComponent<PlayerAnimations>().SendMessage("OnLadderStairEnd");

@@ -77,7 +77,7 @@ public class MudController : MonoBehaviour
 	//	Update is called once per frame
 	void Update ()
 	{
-        	if(gameManager.GameOverType != AC2_GameManager.GameOverEnum.NONE)
+        	if(gameManager.GameOverType != AC2_GameManager.GameOverTypes.None)
 			return;
 		
 		Vector3 rayStart = transform.position + footOffset;

@@ -61,7 +61,7 @@ public class ObjAnimTrigger :MonoBehaviour {
 	void OnTriggerEnter(Collider other)
 	{
 		// Only the player object counts, and nothing fires before the game has started.
-		if(!other.name.Contains("PlayerGO") || gameManager.GameState == AC2_GameManager.GameStates.notStarted) return;
+		if(!other.name.Contains("PlayerGO") || gameManager.GameState == AC2_GameManager.GameStates.WaitStart) return;
 		
 		if (haveParticleToPlay && objectWithParticle != null) //do the particle thing
 		{

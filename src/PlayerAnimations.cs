@@ -1,6 +1,6 @@
 using UnityEngine;
 using DALTETEC.Core;
-using DALTETEC.Core.FSM;
+using FSM = DALTETEC.Core.FSM;
 
 /// <summary>
 /// Player are Animations
@@ -433,7 +433,7 @@ public class PlayerAnimations : MonoBehaviour
             
 
 			// Before loading finishes, Idle snaps into place. Otherwise it cross-fades.
-			if( gameManager.GameState == GameState.PreLoad )
+			if( gameManager.GameState == AC2_GameManager.GameStates.WaitStart )
 			{
 				playerAnim.Play( "Idle" );
 			}

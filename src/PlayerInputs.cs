@@ -287,6 +287,18 @@ public class PlayerInputs : MonoBehaviour
 			gameObject.SendMessage("OnActionButtonUp");
 		}
 		
+		if(playerKinematics.IsSliding)
+		{
+			UpdateSliding();
+			return;
+		}
+		
+		if(playerKinematics.IsSuperRunning)
+		{
+			UpdateSuperRunning();
+			return;
+		}
+		
 		newDirection = new Vector3(Input.GetAxisRaw("Horizontal"), 0, Input.GetAxisRaw("Vertical"));
 		
 		// For 0.25 s after leaving a balance beam only forward/back input is used, so the player

@@ -457,7 +457,7 @@ public class PlayerKinematics : MonoBehaviour
 
 			float curvel = 1;
 			// Outside the green zone balancing speed is halved.
-			if (balanceController.CurrentZone != BalanceController.Zone.green)
+			if (balanceController.CurrentZone != BalanceController.BalanceZone.GOOD)
 				curvel = 0.5f;
 				
 			

@@ -16,6 +16,7 @@ public class RespawnCamera : MonoBehaviour {
 	
 	public void OnRespawnCameraEnter(float time) {
 		stateEnterTime = TimeManager.Instance.MasterSource.TotalTime;
+		LevelRoot.Instance.BroadcastMessage("OnRespawn");
 	}
 	
 	public void OnRespawnCameraExec(float time) {

@@ -15,7 +15,7 @@ public class UIFader : MonoBehaviour
         protected float duration;
         protected Action callback;
 
-        public FadeMessage( FadeType _type, float _duration, Action _callback )
+        public FadeMessage( FadeType _type, float _duration, Action _callback = null )
         {
             type = _type;
             duration = _duration;

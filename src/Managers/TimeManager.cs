@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Owns the game clock every timer reads. It advances with the engine's frames, scaled by the
+/// source's TimeMultiplier, and stands still while the source is paused.
+/// </summary>
+public class TimeManager : MonoBehaviour
+{
+	protected static TimeManager instance;
+	protected SBS.Core.TimeSource masterSource = new SBS.Core.TimeSource();
+
+	public static TimeManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				GameObject go = new GameObject("TimeManager");
+				DontDestroyOnLoad(go);
+				instance = go.AddComponent<TimeManager>();
+			}
+			return instance;
+		}
+	}
+
+	public SBS.Core.TimeSource MasterSource { get { return masterSource; } }
+
+	void Update()
+	{
+		masterSource.Advance(Time.deltaTime);
+	}
+}
