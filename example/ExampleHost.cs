@@ -17,12 +17,12 @@ using UnityEngine;
 /// </summary>
 public class ExampleHost
 {
-	public SceneBuilder Scene;
+	public SceneBuilder Scene { get { return SceneBuilder.Current; } }
 	int logShown;
 
-	public ExampleHost(string levelName)
+	public ExampleHost(string levelName, Action<SceneBuilder> extra = null)
 	{
-		Scene = SceneBuilder.Start(levelName);
+		SceneBuilder.Start(levelName, extra);
 	}
 
 	public string Execute(string line)

@@ -20,23 +20,32 @@ public class SceneBuilder
 	public GameObject Player, MainCamera, Interface, GameManagers, RespawnPoints, Bonus, LevelEnd;
 
 	/// <summary>
-	/// A fresh engine with level_1 loaded, the builder registered as the scene loader.
+	/// The builder of the level loaded last.
 	/// </summary>
-	public static SceneBuilder Start(string levelName)
+	public static SceneBuilder Current;
+
+	/// <summary>
+	/// A fresh engine with the level loaded and the builder registered as the scene loader; extra
+	/// adds to the scene what a job needs, before the scene's scripts wake.
+	/// </summary>
+	public static SceneBuilder Start(string levelName, Action<SceneBuilder> extra)
 	{
 		EngineHost.Reset();
-		SceneBuilder scene = null;
-		EngineHost.SceneLoader = name => scene = Build(name);
-		EngineHost.LoadScene(levelName, () => scene = Build(levelName));
-		return scene;
+		EngineHost.SceneLoader = name => Build(name);
+		EngineHost.LoadScene(levelName, () =>
+		{
+			Build(levelName);
+			if (extra != null) extra(Current);
+		});
+		return Current;
 	}
 
 	public static SceneBuilder Build(string levelName)
 	{
-		SceneBuilder scene = new SceneBuilder();
-		if (LevelRoot.Instance == null) scene.BuildPersistent();
-		scene.BuildLevel();
-		return scene;
+		Current = new SceneBuilder();
+		if (LevelRoot.Instance == null) Current.BuildPersistent();
+		Current.BuildLevel();
+		return Current;
 	}
 
 	void BuildPersistent()
@@ -65,8 +74,8 @@ public class SceneBuilder
 		GameObject prefabs = new GameObject("Prefabs");
 		prefabs.transform.position = new Vector3(0, -100, 0);
 
-		Box("TerrainStart", new Vector3(0, -0.5f, 25), new Vector3(20, 1, 70), GroundLayer);
-		Box("TerrainEnd", new Vector3(0, -0.5f, 98), new Vector3(20, 1, 64), GroundLayer);
+		Box("TerrainStart", new Vector3(0, -5, 25), new Vector3(20, 10, 70), GroundLayer);
+		Box("TerrainEnd", new Vector3(0, -5, 98), new Vector3(20, 10, 64), GroundLayer);
 		Trigger("Pit", new Vector3(0, -6, 63), new Vector3(20, 2, 6)).AddComponent<RespawnTrigger>();
 
 		RespawnPoints = Object("RespawnPoints", "RespawnPoints", Vector3.zero);
@@ -96,7 +105,7 @@ public class SceneBuilder
 
 	void BuildPlayer(GameObject prefabs)
 	{
-		Player = Object("PlayerGO", "Player", Vector3.zero);
+		Player = Object("PlayerGO", "Player", new Vector3(0, 0.5f, 0));
 		Player.layer = PlayerLayer;
 		CharacterController controller = Player.AddComponent<CharacterController>();
 		controller.height = 2;

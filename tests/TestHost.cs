@@ -21,10 +21,29 @@ public abstract class TestHost : IDisposable
 		PlayerPrefs.FilePath = prefsFile;
 	}
 
-	protected void Start(string level = "level_1")
+	protected SceneBuilder Scene { get { return host.Scene; } }
+
+	protected void Start(string level = "level_1", Action<SceneBuilder> extra = null)
 	{
-		host = new ExampleHost(level);
+		host = new ExampleHost(level, extra);
 		Run("wait 5");
+	}
+
+	/// <summary>
+	/// A new game on level_1 with the gameplay started, as Play then Space do it.
+	/// </summary>
+	protected void Play(Action<SceneBuilder> extra = null)
+	{
+		Start("level_1", extra);
+		Run("click btPlaySP");
+		Run("key space");
+	}
+
+	protected void Save(int level, int totalScore)
+	{
+		PlayerPrefs.SetInt("cl", level);
+		PlayerPrefs.SetInt("ts", totalScore);
+		PlayerPrefs.Save();
 	}
 
 	protected string Run(string command)
@@ -39,6 +58,9 @@ public abstract class TestHost : IDisposable
 
 	protected AC2_Interface Ui { get { return Find<AC2_Interface>("Interface"); } }
 	protected AC2_GameManager Game { get { return Find<AC2_GameManager>("GameManagers"); } }
+	protected PlayerKinematics Kinematics { get { return Find<PlayerKinematics>("Player"); } }
+	protected AC2_CameraManager.CamStates Camera { get { return Find<AC2_CameraManager>("MainCamera").CamState; } }
+	protected SBS.Core.TimeSource Clock { get { return TimeManager.Instance.MasterSource; } }
 
 	public void Dispose()
 	{

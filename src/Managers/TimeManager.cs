@@ -2,12 +2,14 @@ using UnityEngine;
 
 /// <summary>
 /// Owns the game clock every timer reads. It advances with the engine's frames, scaled by the
-/// source's TimeMultiplier, and stands still while the source is paused.
+/// source's TimeMultiplier, and stands still while the source is paused; the level hears
+/// OnPause and OnResume when the clock stops and goes on.
 /// </summary>
 public class TimeManager : MonoBehaviour
 {
 	protected static TimeManager instance;
 	protected SBS.Core.TimeSource masterSource = new SBS.Core.TimeSource();
+	protected bool wasPaused;
 
 	public static TimeManager Instance
 	{
@@ -28,5 +30,10 @@ public class TimeManager : MonoBehaviour
 	void Update()
 	{
 		masterSource.Advance(Time.deltaTime);
+		if (masterSource.IsPaused != wasPaused && LevelRoot.Instance != null)
+		{
+			wasPaused = masterSource.IsPaused;
+			LevelRoot.Instance.BroadcastMessage(wasPaused ? "OnPause" : "OnResume", SendMessageOptions.DontRequireReceiver);
+		}
 	}
 }
