@@ -182,7 +182,6 @@ public class AC2_GameManager : MonoBehaviour
 	private void OnReset()
 	{
 		this.gameState = GameStates.WaitStart;
-		this.gameOverType = GameOverTypes.None;
 		SoundsManager.Instance.SendMessage("StopMusicSource");
 		LevelRoot.Instance.BroadcastMessage("OnSlideShow");
 		transform.gameObject.GetComponent<ObstaclesManager>().ResetObstacles();

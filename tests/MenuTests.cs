@@ -144,4 +144,120 @@ public class MenuTests : TestHost
 		Run("click btPlaySP");
 		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
 	}
+
+	/// <summary>
+	/// Runs the rest of the level from z 110 until the interface leaves the in-game page.
+	/// </summary>
+	void FinishLevel()
+	{
+		Scene.Player.transform.position = new Vector3(0, 0, 110);
+		Run("down up");
+		for (int i = 0; i < 600 && Ui.State == AC2_Interface.IngamePage; i++) Run("wait 1");
+		Run("up up");
+	}
+
+	[Fact]
+	public void RewardPageAddsTimeAndEnergyAndSavesTheNextLevel()
+	{
+		Play();
+		FinishLevel();
+		Assert.Equal(AC2_Interface.RewardPage, Ui.State);
+		int seconds = (int)Game.GameplayTime;
+		string screen = Run("wait 5");
+		Assert.Contains("tfCurrentScore: 0", screen);
+		Assert.Contains("tfTimeSavedScore: " + seconds * 20, screen);
+		Assert.Contains("tfEnergyScore: 1000", screen);
+		int total = seconds * 20 + 1000 + 500;
+		Assert.Contains("tfTotalScore: " + total, screen);
+		Assert.Equal(1, PlayerPrefs.GetInt("cl"));
+		Assert.Equal(total, PlayerPrefs.GetInt("ts"));
+
+		Run("click btContinue");
+		Run("wait 10");
+		Assert.Equal("level_2", Application.loadedLevelName);
+		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void TimeoutShowsTheNegativePageAndTryAgainPlaysAgain()
+	{
+		Play();
+		Run("key y");
+		Run("wait 420");
+		Assert.Equal(AC2_Interface.NegRewardPage, Ui.State);
+		string screen = Run("wait 1");
+		Assert.Contains("tfLevelLabel: TIME'S UP!", screen);
+		Assert.Contains("tfTryAgainLabel: LEVEL FAILED!", screen);
+		Assert.Contains("tfTotalScore: 0", screen);
+		Assert.Contains(0, Find<NorronorAPIManager>("GameManagers").savedScores);
+
+		Run("click btTryAgain");
+		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
+		Assert.Equal(120f, Game.GameplayTime);
+		Run("key space");
+		Run("wait 10");
+		Assert.True(Game.GameplayTime < 120f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void SpaceOnTheNegativePagePlaysAgain()
+	{
+		Play();
+		Run("key y");
+		Run("wait 420");
+		Run("key space");
+		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
+		Assert.Equal(AC2_CameraManager.CamStates.slideshow, Camera);
+	}
+
+	[Fact]
+	public void LastLevelRewardLeadsToTheFinalPageWhichResetsProgress()
+	{
+		Save(6, 1000);
+		Start();
+		Run("click btContinueSP");
+		Run("wait 10");
+		Assert.Equal("level_7", Application.loadedLevelName);
+		Run("key space");
+		FinishLevel();
+		Assert.Equal(AC2_Interface.RewardPage, Ui.State);
+
+		string screen = Run("click btContinue");
+		Assert.Equal(AC2_Interface.FinalRewardPage, Ui.State);
+		Assert.Contains("tfLevelLabel: ALL LEVELS COMPLETED!", screen);
+		Assert.Equal(0, PlayerPrefs.GetInt("cl", -1));
+		Assert.Equal(0, PlayerPrefs.GetInt("ts", -1));
+		Assert.Contains(Game.Score, Find<NorronorAPIManager>("GameManagers").savedScores);
+
+		Run("click btPlayAgain");
+		Assert.Equal(AC2_Interface.StartPage, Ui.State);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void PortalButtonsOpenThePortalAndTheHighscores()
+	{
+		Start();
+		Run("click btHighscore");
+		Assert.Contains(EngineHost.Log, line => line.StartsWith("Highscores"));
+		Run("click btMoreGames");
+		Run("click mcNorronor");
+		Assert.Equal(2, EngineHost.Log.FindAll(line => line.StartsWith("ExternalEval: window.open")).Count);
+	}
+
+	[Fact]
+	public void FlagSwitchesANativeLanguageToEnglishAndBack()
+	{
+		System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("it-IT");
+		Start();
+		Assert.Contains("btPlaySP/tfLabel: GIOCA", host.Screen());
+		Assert.Contains(EngineHost.Log, line => line.EndsWith("assaultcourse2_non_en/000000@x01"));
+
+		Assert.Contains("btPlaySP/tfLabel: PLAY", Run("click mcLangFlags"));
+		Assert.Contains(EngineHost.Log, line => line.EndsWith("assaultcourse2_click_en_flag/000000@x01"));
+		Assert.Contains("btPlaySP/tfLabel: GIOCA", Run("click mcLangFlags"));
+		Assert.Contains(EngineHost.Log, line => line.EndsWith("assaultcourse2_return_to_original_language/000000@x01"));
+	}
 }
