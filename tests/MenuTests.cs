@@ -163,7 +163,7 @@ public class MenuTests : TestHost
 		FinishLevel();
 		Assert.Equal(AC2_Interface.RewardPage, Ui.State);
 		int seconds = (int)Game.GameplayTime;
-		string screen = Run("wait 5");
+		string screen = Run("wait 15");
 		Assert.Contains("tfCurrentScore: 0", screen);
 		Assert.Contains("tfTimeSavedScore: " + seconds * 20, screen);
 		Assert.Contains("tfEnergyScore: 1000", screen);

@@ -138,10 +138,12 @@ namespace pumpkin.display
 			scripts[FrameOf(label)] = callback;
 		}
 
+		// A label named for the first time starts after ten more blank frames, so a clip playing
+		// towards it takes a few engine frames to get there.
 		int FrameOf(string label)
 		{
 			int f;
-			if (!labels.TryGetValue(label, out f)) labels[label] = f = ++frames;
+			if (!labels.TryGetValue(label, out f)) labels[label] = f = frames += 10;
 			return f;
 		}
 
