@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public class SceneBuilder
 {
-	public const int PlayerLayer = 8, GroundLayer = 9, MudLayer = 10;
+	public const int IgnoreRaycastLayer = 2, PlayerLayer = 8, GroundLayer = 9, MudLayer = 10;
 
 	public static readonly string[] CameraStates = { "FollowCamera", "TrickCamera", "HappyCamera", "SlideshowCamera", "SlideCamera", "SuperRunCamera", "InterpolateCamera", "RespawnCamera", "ObstaclesCamera", "FinalCamera" };
 
@@ -26,17 +26,17 @@ public class SceneBuilder
 
 	/// <summary>
 	/// A fresh engine with the level loaded and the builder registered as the scene loader; extra
-	/// adds to the scene what a job needs, before the scene's scripts wake.
+	/// adds to each scene what a job needs, before the scene's scripts wake.
 	/// </summary>
 	public static SceneBuilder Start(string levelName, Action<SceneBuilder> extra)
 	{
 		EngineHost.Reset();
-		EngineHost.SceneLoader = name => Build(name);
-		EngineHost.LoadScene(levelName, () =>
+		EngineHost.SceneLoader = name =>
 		{
-			Build(levelName);
+			Build(name);
 			if (extra != null) extra(Current);
-		});
+		};
+		EngineHost.LoadScene(levelName, () => EngineHost.SceneLoader(levelName));
 		return Current;
 	}
 
@@ -120,7 +120,7 @@ public class SceneBuilder
 		Player.AddComponent<PlayerKinematics>();
 		Player.GetComponent<PlayerAnimations>().playerAnimation = anims;
 		Player.GetComponent<PlayerInputs>().angularVelocity = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
-		Player.AddComponent<PlayerContactsHandler>().invalidHits = (1 << PlayerLayer) | (1 << GroundLayer);
+		Player.GetComponent<PlayerContactsHandler>().invalidHits = (1 << PlayerLayer) | (1 << GroundLayer);
 		Player.AddComponent<PlayerObstructionsHandler>();
 		Player.AddComponent<InputsPumpManager>();
 		Player.AddComponent<HealthManager>();
@@ -235,9 +235,12 @@ public class SceneBuilder
 		return go;
 	}
 
+	/// <summary>
+	/// A trigger box, on the layer that rays pass through.
+	/// </summary>
 	public static GameObject Trigger(string name, Vector3 center, Vector3 size)
 	{
-		GameObject go = Box(name, center, size, 0);
+		GameObject go = Box(name, center, size, IgnoreRaycastLayer);
 		go.GetComponent<BoxCollider>().isTrigger = true;
 		return go;
 	}
