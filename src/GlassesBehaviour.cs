@@ -23,7 +23,7 @@ public class GlassesBehaviour : MonoBehaviour
 
         for (int i = 0; i < pieces.transform.childCount; ++i)
         {
-            Transform child = pieces.transform.GetChild(i);
+            Transform child = piecesRef[i].transform;
             // Removing the Rigidbody stops the piece being simulated before it is moved back.
             // Destroy takes effect at the end of the frame.
             Object.Destroy(child.gameObject.rigidbody);
@@ -41,7 +41,7 @@ public class GlassesBehaviour : MonoBehaviour
 
         for (int i = 0; i < pieces.transform.childCount; ++i)
         {
-            Transform child = pieces.transform.GetChild(i);
+            Transform child = piecesRef[i].transform;
             Object.Destroy(child.gameObject.rigidbody);
 
             child.localPosition = piecesTransforms[i].position;

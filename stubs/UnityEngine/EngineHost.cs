@@ -99,6 +99,9 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			// What the host had destroyed between frames (in a click's handlers) is gone before this
+			// frame's physics, as it would be after the Update that handled the click.
+			ProcessDestroys();
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
 			ProgressLoads();
