@@ -119,6 +119,7 @@ public class MovesSceneryTests : TestHost
 		Run("wait 30");
 		Run("key x");
 		Assert.InRange(Peak(60), 1.5f, 3f);
+		Assert.True(Kinematics.IsOnGround);
 		Assert.False(Kinematics.IsSuperJump);
 		Assert.True(Kinematics.IsSuperRunning);
 
@@ -193,6 +194,7 @@ public class MovesSceneryTests : TestHost
 		Assert.False(bridge.active);
 		Run("wait 140");
 		Assert.Equal(new Vector3(0, 0, 50), At);
+		Assert.False(bridge.active);
 
 		Run("click btQuit");
 		Run("click btYes");
@@ -201,6 +203,49 @@ public class MovesSceneryTests : TestHost
 		Assert.True(bridge.GetComponent<BoxCollider>().enabled);
 		Assert.False(clips.IsPlaying("fall"));
 		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	static Obstacle Falling(FallingObstacles falls, float z, float delay)
+	{
+		GameObject block = SceneBuilder.Box("Block", new Vector3(5, 0.5f, z), Vector3.one, 0);
+		FallingObstacles.ScheduledFall fall = new FallingObstacles.ScheduledFall();
+		fall.obstacle = block;
+		fall.delay = delay;
+		fall.fallInSeconds = 0.5f;
+		falls.scheduledFalls.Add(fall);
+		return block.AddComponent<Obstacle>();
+	}
+
+	[Fact]
+	public void FallsKeepTheirOwnDelaysAndRunAgainAfterAReset()
+	{
+		Obstacle first = null, second = null;
+		Play(s =>
+		{
+			FallingObstacles falls = Across("FallTrigger", 3).AddComponent<FallingObstacles>();
+			falls.scheduledFalls = new List<FallingObstacles.ScheduledFall>();
+			first = Falling(falls, 5, 0f);
+			second = Falling(falls, 8, 1f);
+		});
+		Run("key up 45");
+		Assert.Equal(Obstacle.State.ReadyToFall, first.CurrentState);
+		Assert.Equal(Obstacle.State.Active, second.CurrentState);
+		Run("wait 25");
+		Assert.False(first.gameObject.active);
+		Assert.Equal(Obstacle.State.Active, second.CurrentState);
+		Run("wait 25");
+		Assert.Equal(Obstacle.State.ReadyToFall, second.CurrentState);
+		Run("wait 25");
+		Assert.False(second.gameObject.active);
+
+		Run("click btQuit");
+		Run("click btYes");
+		Assert.True(first.gameObject.active && second.gameObject.active);
+		Assert.Equal(Obstacle.State.Active, first.CurrentState);
+		Run("click btPlaySP");
+		Run("key space");
+		Run("key up 45");
+		Assert.Equal(Obstacle.State.ReadyToFall, first.CurrentState);
 	}
 
 	static GameObject Glasses(float z, params string[] pieceNames)
