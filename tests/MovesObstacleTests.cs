@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The obstacle moves: each test adds the obstacle to the example's level as a real level would
+/// set it up, presses what a player would and checks where the player ends up and what was sent.
+/// </summary>
+public class MovesObstacleTests : TestHost
+{
+	// Notes the messages that reach the player, broadcasts from the level root included.
+	class Recorder : MonoBehaviour
+	{
+		public List<string> heard = new List<string>();
+		void OnStopClimbing() { heard.Add("OnStopClimbing"); }
+		void OnFinished() { heard.Add("OnFinished"); }
+		void ArmEnergyEnded() { heard.Add("ArmEnergyEnded"); }
+		void OnEndLadderStair() { heard.Add("OnEndLadderStair"); }
+		void OnStartZipline() { heard.Add("OnStartZipline"); }
+		void OnFinishZipline() { heard.Add("OnFinishZipline"); }
+		void FallFromBalanceBar() { heard.Add("FallFromBalanceBar"); }
+		void OnStartGrabRope() { heard.Add("OnStartGrabRope"); }
+		void OnFinishGrabRope() { heard.Add("OnFinishGrabRope"); }
+		void OnStartLiana() { heard.Add("OnStartLiana"); }
+		void OnFinishLiana() { heard.Add("OnFinishLiana"); }
+		void OnSlideTrigger() { heard.Add("OnSlideTrigger"); }
+		void OnSlidingBorderHit() { heard.Add("OnSlidingBorderHit"); }
+		void OnSlideObstacleHit() { heard.Add("OnSlideObstacleHit"); }
+	}
+
+	Transform handle, attach, ladderStart;
+	Zipline zipline;
+
+	void Play(Action<SceneBuilder> obstacle)
+	{
+		base.Play(s =>
+		{
+			s.Player.AddComponent<Recorder>();
+			obstacle(s);
+		});
+	}
+
+	int Heard(string message)
+	{
+		return Scene.Player.GetComponent<Recorder>().heard.FindAll(m => m == message).Count;
+	}
+
+	Vector3 Position { get { return Kinematics.transform.position; } }
+
+	void Until(Func<bool> done, string command = "wait 1", int limit = 700)
+	{
+		for (int i = 0; i < limit && !done(); i++) Run(command);
+		Assert.True(done());
+	}
+
+	// Runs up to z 5 at full speed and jumps, still pressing forward, until the move starts.
+	void JumpInto(Func<bool> started)
+	{
+		Run("down up");
+		Until(() => Position.z >= 5);
+		Run("key x");
+		Until(started);
+		Run("up up");
+	}
+
+	void Alternate(Func<bool> done, int limit)
+	{
+		for (int i = 0; i < limit && !done(); i++) Run(i % 2 == 0 ? "key left" : "key right");
+	}
+
+	// A trigger over the course at z that tells owner when the player enters it.
+	static void ChildTrigger(GameObject owner, string name, float z)
+	{
+		GameObject trigger = SceneBuilder.Trigger(name, new Vector3(0, 3.5f, z), new Vector3(4, 2, 1));
+		trigger.transform.parent = owner.transform;
+		trigger.AddComponent<SimpleTrigger>().sendMsgTo = owner;
+	}
+
+	static Transform Part(GameObject parent, string name, Vector3 position)
+	{
+		Transform part = SceneBuilder.Child(parent, name, null).transform;
+		part.position = position;
+		return part;
+	}
+
+	[Fact]
+	public void FlagPoleClimbsOnXPressesAndItsEndFinishesTheLevel()
+	{
+		Play(s =>
+		{
+			GameObject pole = SceneBuilder.Trigger("FlagPole", new Vector3(0, 4, 10), new Vector3(1, 8, 1));
+			pole.AddComponent<Obstacle>();
+			pole.AddComponent<FlagPole>();
+			SceneBuilder.Trigger("FlagPoleEnd", new Vector3(0, 7, 10), new Vector3(1, 1, 1)).AddComponent<FlagPoleEnd>();
+		});
+		Run("down up");
+		Until(() => Kinematics.IsClimbing);
+		Run("up up");
+		Run("wait 40");
+		Assert.Equal(new Vector3(0, 0, 9.75f), Position);
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+
+		// Climbing only lasts while X is pumped; without it the player slips back down.
+		for (int i = 0; i < 20; i++) Run("key x 2");
+		float height = Position.y;
+		Assert.InRange(height, 1f, 2f);
+		Run("wait 150");
+		Assert.True(Position.y < height - 0.5f);
+
+		Until(() => Heard("OnStopClimbing") == 1, "key x 2", 100);
+		height = Position.y;
+		Assert.InRange(height, 4.4f, 4.6f);
+		Run("wait 30");
+		Assert.Equal(height, Position.y);
+		Assert.Equal(1, Heard("OnFinished"));
+		Assert.Equal(AC2_GameManager.GameOverTypes.Finished, Game.GameOverType);
+		Assert.Equal(PlayerAnimations.AnimState.HappySad, Kinematics.GetComponent<PlayerAnimations>().FSMState);
+		Assert.Equal(AC2_CameraManager.CamStates.happy, Camera);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void LadderMovesOnAlternatePressesUntilTheArmsTireAndThePlayerDrops()
+	{
+		Play(s =>
+		{
+			// The player starts on a ledge and runs off it into the ladder, facing it from behind.
+			SceneBuilder.Box("Ledge", new Vector3(0, 1, 5), new Vector3(20, 2, 20), SceneBuilder.GroundLayer);
+			s.RespawnPoints.transform.GetChild(0).position = new Vector3(0, 2, 0);
+			s.Player.GetComponent<ArmEnergyController>().speed = 0.4f;
+			GameObject ladder = SceneBuilder.Trigger("LadderStair", new Vector3(0, 4, 24), new Vector3(4, 6, 10));
+			ladder.transform.rotation = Quaternion.Euler(0, 180, 0);
+			ladder.AddComponent<Obstacle>();
+			ladderStart = Part(ladder, "start", new Vector3(0, 2.5f, 19.5f));
+			ladder.AddComponent<LadderStair>().startPosition = ladderStart;
+		});
+		Run("down up");
+		Until(() => Kinematics.IsLadding);
+		Run("up up");
+		Assert.Equal(ladderStart.position, Position);
+		Run("wait 20");
+		Assert.Equal(ladderStart.position, Position);
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+
+		for (int i = 0; i < 20; i++)
+		{
+			Run("key left");
+			Run("key right");
+		}
+		Assert.True(Position.z > ladderStart.position.z + 1.5f);
+		Assert.Equal(ladderStart.position.y, Position.y);
+		float energy = Kinematics.GetComponent<ArmEnergyController>().EnergyValue;
+		Assert.InRange(energy, 0.1f, 0.6f);
+
+		Until(() => !Kinematics.IsLadding);
+		Assert.Equal(1, Heard("ArmEnergyEnded"));
+		Until(() => Kinematics.IsOnGround);
+		Assert.InRange(Position.y, 0f, 0.1f);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	void BuildZipline(SceneBuilder s)
+	{
+		GameObject zip = SceneBuilder.Object("Zipline", null, new Vector3(0, 2.5f, 10));
+		zipline = zip.AddComponent<Zipline>();
+		zipline.startTr = Part(zip, "from", zip.transform.position);
+		zipline.endTr = Part(zip, "to", new Vector3(0, 2.5f, 35));
+		zipline.handleTr = handle = Part(zip, "handle", zip.transform.position);
+		zipline.sparkles = Part(zip, "sparkles", zip.transform.position).gameObject.AddComponent<ParticleSystem>();
+		zipline.flames = Part(zip, "flames", zip.transform.position).gameObject.AddComponent<ParticleSystem>();
+		zipline.handlerSource = zip.AddComponent<AudioSource>();
+		SceneBuilder.Sounds(zipline);
+		ChildTrigger(zip, "zipline_start", 10);
+		ChildTrigger(zip, "zipline_end", 30);
+	}
+
+	[Fact]
+	public void ZiplineCarriesThePlayerOnItsHandleToTheEnd()
+	{
+		Play(BuildZipline);
+		JumpInto(() => Kinematics.IsZiplining);
+		Run("wait 2");
+		Assert.True(Vector3.Distance(handle.position, Position) < 0.2f);
+		Assert.True(zipline.sparkles.isPlaying && zipline.handlerSource.isPlaying);
+
+		// The player keeps the balance bar near the middle, pressing against its drift.
+		for (int i = 0; i < 200 && Kinematics.IsZiplining; i++)
+			Run(Find<BalanceController>("Player").BalanceValue > 0 ? "key left" : "key right");
+		Assert.Equal(1, Heard("OnFinishZipline"));
+		Assert.Equal(0, Heard("FallFromBalanceBar"));
+		Assert.InRange(Position.z, 28.5f, 30f);
+		Assert.False(zipline.sparkles.isPlaying || zipline.handlerSource.isPlaying);
+		Until(() => Kinematics.IsOnGround);
+		Assert.InRange(Position.y, 0f, 0.1f);
+		Assert.True(Position.z > 32f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void GrabRopeHandleMovesOnAlternatePressesToItsEnd()
+	{
+		Play(s =>
+		{
+			GameObject rope = SceneBuilder.Object("GrabRope", null, new Vector3(0, 2.5f, 10));
+			GrabRope grabRope = rope.AddComponent<GrabRope>();
+			grabRope.startTr = Part(rope, "from", rope.transform.position);
+			grabRope.endTr = Part(rope, "to", new Vector3(0, 2.5f, 35));
+			grabRope.handleTr = handle = Part(rope, "handle", rope.transform.position);
+			ChildTrigger(rope, "start", 10);
+			ChildTrigger(rope, "camera", 13);
+			ChildTrigger(rope, "end", 16);
+		});
+		JumpInto(() => Kinematics.IsGrabRoping);
+		Run("wait 20");
+		Assert.Equal(new Vector3(0, 2.5f, 10), Position);
+
+		Alternate(() => !Kinematics.IsGrabRoping, 200);
+		Assert.Equal(1, Heard("OnFinishGrabRope"));
+		Assert.InRange(Position.z, 14.5f, 15.5f);
+		Assert.InRange(Kinematics.GetComponent<ArmEnergyController>().EnergyValue, 0.6f, 0.95f);
+		Assert.Equal(new Vector3(0, 2.5f, 10), handle.position);
+		Until(() => Kinematics.IsOnGround);
+		Assert.InRange(Position.y, 0f, 0.1f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void LianaHoldsThePlayerUntilXLetsGoWithAJump()
+	{
+		Play(s =>
+		{
+			GameObject liana = SceneBuilder.Object("Liana", null, new Vector3(0, 6, 30));
+			liana.AddComponent<Animation>().clip = SceneBuilder.Clip("swing", 2);
+			attach = Part(liana, "attach", new Vector3(0, 2.5f, 30.5f));
+			liana.AddComponent<Liana>().attachPointTr = attach;
+			ChildTrigger(liana, "grab", 30);
+		});
+		Run("down up");
+		Until(() => Position.z >= 25);
+		Run("key x");
+		Until(() => Kinematics.IsLianaing);
+		Run("up up");
+		Run("wait 50");
+		Assert.Equal(attach.position, Position);
+		Assert.Equal(PlayerAnimations.AnimState.LianaLoop, Kinematics.GetComponent<PlayerAnimations>().FSMState);
+
+		Run("key x");
+		Assert.Equal(1, Heard("OnFinishLiana"));
+		Assert.False(Kinematics.IsLianaing);
+		Run("wait 15");
+		Assert.True(Position.y > attach.position.y + 0.5f);
+		Until(() => Kinematics.IsOnGround);
+		Assert.True(Position.z > 36f);
+		Assert.Equal(1, Heard("OnStartLiana"));
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	// Slide triggers across the course at the given z: true starts, false ends.
+	static void SlideTriggers(params (float z, bool start)[] triggers)
+	{
+		foreach ((float z, bool start) t in triggers)
+			SceneBuilder.Trigger("Slide" + t.z, new Vector3(0, 1, t.z), new Vector3(20, 4, 1)).AddComponent<SlideTrigger>().isStart = t.start;
+	}
+
+	static void SlideObstacle(float z)
+	{
+		GameObject block = SceneBuilder.Trigger("SlideObstacle", new Vector3(0, 1, z), new Vector3(4, 4, 1));
+		SceneBuilder.Sounds(block.AddComponent<ObstacleSounds>());
+		SceneBuilder.Child(block, "barrier", null).AddComponent<Animation>().clip = SceneBuilder.Clip("fall", 1);
+		GameObject light = SceneBuilder.Child(block, "light", null);
+		light.AddComponent<Renderer>();
+		block.AddComponent<SlideObstacle>().lightFx = light;
+	}
+
+	[Fact]
+	public void SlideRunsFastBetweenItsTriggersBordersPushBackAndObstaclesCrash()
+	{
+		Play(s =>
+		{
+			SlideTriggers((10, true), (35, false));
+			SceneBuilder.Trigger("SlideBorder", new Vector3(4, 1, 20), new Vector3(2, 4, 20)).AddComponent<SlideBorder>();
+			SlideObstacle(25);
+		});
+		Run("down up");
+		Until(() => Kinematics.IsSliding);
+		Run("wait 2");
+		Assert.Equal(20f, Kinematics.Velocity.z, 2);
+
+		Run("down right");
+		Until(() => Heard("OnSlidingBorderHit") == 1);
+		float x = Position.x;
+		Run("wait 10");
+		Assert.True(Position.x < x);
+		Run("up right");
+
+		Until(() => Heard("OnSlideObstacleHit") == 1);
+		Run("wait 2");
+		Assert.True(Kinematics.Velocity.z <= 3f);
+		Assert.Equal(PlayerAnimations.AnimState.SlideHit, Kinematics.GetComponent<PlayerAnimations>().FSMState);
+
+		Until(() => !Kinematics.IsSliding);
+		Assert.InRange(Position.z, 34f, 35f);
+		Assert.Equal(2, Heard("OnSlideTrigger"));
+		Run("wait 2");
+		Assert.True(Kinematics.Velocity.z < 20f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+}
