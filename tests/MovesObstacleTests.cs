@@ -16,11 +16,8 @@ public class MovesObstacleTests : TestHost
 		void OnStopClimbing() { heard.Add("OnStopClimbing"); }
 		void OnFinished() { heard.Add("OnFinished"); }
 		void ArmEnergyEnded() { heard.Add("ArmEnergyEnded"); }
-		void OnEndLadderStair() { heard.Add("OnEndLadderStair"); }
-		void OnStartZipline() { heard.Add("OnStartZipline"); }
 		void OnFinishZipline() { heard.Add("OnFinishZipline"); }
 		void FallFromBalanceBar() { heard.Add("FallFromBalanceBar"); }
-		void OnStartGrabRope() { heard.Add("OnStartGrabRope"); }
 		void OnFinishGrabRope() { heard.Add("OnFinishGrabRope"); }
 		void OnStartLiana() { heard.Add("OnStartLiana"); }
 		void OnFinishLiana() { heard.Add("OnFinishLiana"); }
@@ -120,20 +117,29 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
+	// Overhead bars from z 19 to 29 facing the runner; with a ledge the player starts 2 up and runs
+	// off it into them.
+	void Ladder(SceneBuilder s, bool ledge)
+	{
+		if (ledge)
+		{
+			SceneBuilder.Box("Ledge", new Vector3(0, 1, 5), new Vector3(20, 2, 20), SceneBuilder.GroundLayer);
+			s.RespawnPoints.transform.GetChild(0).position = new Vector3(0, 2, 0);
+		}
+		GameObject ladder = SceneBuilder.Trigger("LadderStair", new Vector3(0, 4, 24), new Vector3(4, 6, 10));
+		ladder.transform.rotation = Quaternion.Euler(0, 180, 0);
+		ladder.AddComponent<Obstacle>();
+		ladderStart = Part(ladder, "start", new Vector3(0, 2.5f, 19.5f));
+		ladder.AddComponent<LadderStair>().startPosition = ladderStart;
+	}
+
 	[Fact]
 	public void LadderMovesOnAlternatePressesUntilTheArmsTireAndThePlayerDrops()
 	{
 		Play(s =>
 		{
-			// The player starts on a ledge and runs off it into the ladder, facing it from behind.
-			SceneBuilder.Box("Ledge", new Vector3(0, 1, 5), new Vector3(20, 2, 20), SceneBuilder.GroundLayer);
-			s.RespawnPoints.transform.GetChild(0).position = new Vector3(0, 2, 0);
+			Ladder(s, true);
 			s.Player.GetComponent<ArmEnergyController>().speed = 0.4f;
-			GameObject ladder = SceneBuilder.Trigger("LadderStair", new Vector3(0, 4, 24), new Vector3(4, 6, 10));
-			ladder.transform.rotation = Quaternion.Euler(0, 180, 0);
-			ladder.AddComponent<Obstacle>();
-			ladderStart = Part(ladder, "start", new Vector3(0, 2.5f, 19.5f));
-			ladder.AddComponent<LadderStair>().startPosition = ladderStart;
 		});
 		Run("down up");
 		Until(() => Kinematics.IsLadding);
@@ -158,6 +164,26 @@ public class MovesObstacleTests : TestHost
 		Until(() => Kinematics.IsOnGround);
 		Assert.InRange(Position.y, 0f, 0.1f);
 		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void LadderIsTakenOnlyFromTheAirAndLetsGoAtItsFarEnd()
+	{
+		Play(s => Ladder(s, false));
+		Run("down up");
+		Until(() => Kinematics.IsLadding || Position.z > 30);
+		Assert.False(Kinematics.IsLadding);
+
+		Play(s => Ladder(s, true));
+		Run("down up");
+		Until(() => Kinematics.IsLadding);
+		Run("up up");
+		Alternate(() => Kinematics.GetComponent<PlayerAnimations>().FSMState == PlayerAnimations.AnimState.LadderStairEnd, 300);
+		Assert.InRange(Position.z, 29.4f, 29.7f);
+		Until(() => Kinematics.IsOnGround);
+		Assert.InRange(Position.y, 0f, 0.1f);
+		Assert.Equal(0, Heard("ArmEnergyEnded"));
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -198,20 +224,24 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
+	// A rope hung at y 2.5 from z toward +z, with its start, camera and end triggers; returns its handle.
+	static Transform Rope(float z, float endZ)
+	{
+		GameObject rope = SceneBuilder.Object("GrabRope", null, new Vector3(0, 2.5f, z));
+		GrabRope grabRope = rope.AddComponent<GrabRope>();
+		grabRope.startTr = Part(rope, "from", rope.transform.position);
+		grabRope.endTr = Part(rope, "to", new Vector3(0, 2.5f, endZ + 10));
+		grabRope.handleTr = Part(rope, "handle", rope.transform.position);
+		ChildTrigger(rope, "start", z);
+		ChildTrigger(rope, "camera", z + 3);
+		ChildTrigger(rope, "end", endZ);
+		return grabRope.handleTr;
+	}
+
 	[Fact]
 	public void GrabRopeHandleMovesOnAlternatePressesToItsEnd()
 	{
-		Play(s =>
-		{
-			GameObject rope = SceneBuilder.Object("GrabRope", null, new Vector3(0, 2.5f, 10));
-			GrabRope grabRope = rope.AddComponent<GrabRope>();
-			grabRope.startTr = Part(rope, "from", rope.transform.position);
-			grabRope.endTr = Part(rope, "to", new Vector3(0, 2.5f, 35));
-			grabRope.handleTr = handle = Part(rope, "handle", rope.transform.position);
-			ChildTrigger(rope, "start", 10);
-			ChildTrigger(rope, "camera", 13);
-			ChildTrigger(rope, "end", 16);
-		});
+		Play(s => handle = Rope(10, 16));
 		JumpInto(() => Kinematics.IsGrabRoping);
 		Run("wait 20");
 		Assert.Equal(new Vector3(0, 2.5f, 10), Position);
@@ -305,6 +335,74 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(2, Heard("OnSlideTrigger"));
 		Run("wait 2");
 		Assert.True(Kinematics.Velocity.z < 20f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void ZiplineLetsGoWhenTheBalanceIsLost()
+	{
+		Play(BuildZipline);
+		JumpInto(() => Kinematics.IsZiplining);
+		Until(() => !Kinematics.IsZiplining);
+		Assert.Equal(1, Heard("FallFromBalanceBar"));
+		Assert.Equal(1, Heard("OnFinishZipline"));
+		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		float z = handle.position.z;
+		Assert.InRange(z, 10.5f, 20f);
+		Run("wait 20");
+		Assert.Equal(z, handle.position.z);
+		Assert.False(zipline.sparkles.isPlaying || zipline.handlerSource.isPlaying);
+		Until(() => Kinematics.IsOnGround);
+		Assert.False(Kinematics.IsBalancing);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void SpentArmsLetGoOfTheRopeInUseOnceAndItsHandleGoesBack()
+	{
+		Play(s =>
+		{
+			handle = Rope(10, 30);
+			Rope(40, 50);
+		});
+		JumpInto(() => Kinematics.IsGrabRoping);
+		Alternate(() => handle.position.z > 12, 100);
+		Until(() => !Kinematics.IsGrabRoping);
+		Assert.Equal(1, Heard("ArmEnergyEnded"));
+		Assert.Equal(1, Heard("OnFinishGrabRope"));
+		Assert.Equal(new Vector3(0, 2.5f, 10), handle.position);
+		Until(() => Kinematics.IsOnGround);
+		Run("wait 50");
+		Assert.Equal(1, Heard("ArmEnergyEnded"));
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void SlideTriggersToggleOnlyOnAChangeAndACrashLocksTheSlideUntilItsSpeedRunsOut()
+	{
+		Play(s =>
+		{
+			SlideTriggers((10, true), (14, true), (50, false), (54, false));
+			SlideObstacle(18);
+		});
+		Run("down up");
+		Until(() => Heard("OnSlideObstacleHit") == 1);
+		Assert.True(Kinematics.IsSliding);
+		Assert.Equal(1, Heard("OnSlideTrigger"));
+
+		// While locked the slide crawls on at 3, deaf to steering; the lock lifts 1.33 s after the hit.
+		Run("down left");
+		Run("wait 50");
+		Assert.Equal(3f, Kinematics.Velocity.z, 2);
+		Assert.Equal(0f, Position.x);
+		Run("wait 20");
+		Assert.Equal(20f, Kinematics.Velocity.z, 2);
+		Assert.True(Position.x < 0f);
+		Run("up left");
+
+		Until(() => Position.z > 56);
+		Assert.False(Kinematics.IsSliding);
+		Assert.Equal(2, Heard("OnSlideTrigger"));
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 }
