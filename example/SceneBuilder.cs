@@ -126,7 +126,7 @@ public class SceneBuilder
 		Player.AddComponent<HealthManager>();
 		Player.AddComponent<MudController>().mask = 1 << MudLayer;
 		Player.AddComponent<BalanceController>();
-		Player.AddComponent<ArmEnergyController>();
+		Player.AddComponent<ArmEnergyController>().speed = 0.4f;
 		Sounds(Player.AddComponent<PlayerSounds>());
 		Player.AddComponent<FinalSceneController>();
 

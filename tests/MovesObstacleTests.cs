@@ -139,7 +139,6 @@ public class MovesObstacleTests : TestHost
 		Play(s =>
 		{
 			Ladder(s, true);
-			s.Player.GetComponent<ArmEnergyController>().speed = 0.4f;
 		});
 		Run("down up");
 		Until(() => Kinematics.IsLadding);
@@ -175,7 +174,11 @@ public class MovesObstacleTests : TestHost
 		Until(() => Kinematics.IsLadding || Position.z > 30);
 		Assert.False(Kinematics.IsLadding);
 
-		Play(s => Ladder(s, true));
+		Play(s =>
+		{
+			Ladder(s, true);
+			s.Player.GetComponent<ArmEnergyController>().speed = 0.05f;
+		});
 		Run("down up");
 		Until(() => Kinematics.IsLadding);
 		Run("up up");
