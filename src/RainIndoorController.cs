@@ -24,6 +24,13 @@ public class RainIndoorController : MonoBehaviour {
 		}
     }
 
+	/// <summary>
+	/// The entering and exit colliders' SimpleTriggers hand the player's entries on here.
+	/// </summary>
+	void OnChildTriggerEnter(SimpleTrigger.TriggerData triggerData){
+		if(triggerData.other.name == "PlayerGO") PlayerCollided();
+	}
+
     void Start () {
 		isEntering = false;
     	soundsManager = GameObject.FindWithTag("MainCamera").GetComponent<AC2_SoundsManager>();

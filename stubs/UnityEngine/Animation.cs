@@ -74,6 +74,8 @@ namespace UnityEngine
 		internal void Advance(float deltaTime)
 		{
 			if (enabled) time += speed * deltaTime;
+			// A Once clip stops and rewinds at its end, as in the engine; other wrap modes play on.
+			if (enabled && wrapMode == WrapMode.Once && time >= length) Stop();
 			if (fadeSpeed <= 0f) return;
 			currentWeight = Mathf.MoveTowards(currentWeight, targetWeight, fadeSpeed * deltaTime);
 			// Lands exactly on the target despite float rounding.
