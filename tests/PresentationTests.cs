@@ -63,6 +63,9 @@ public class PresentationTests : TestHost
 		return string.Join(",", heard);
 	}
 
+	/// <summary>
+	/// A barbed wire the player crawls under, 4 units long around z.
+	/// </summary>
 	static GameObject Wire(float z)
 	{
 		GameObject wire = SceneBuilder.Trigger("Wire", new Vector3(0, 1, z), new Vector3(4, 2, 4));
@@ -72,6 +75,9 @@ public class PresentationTests : TestHost
 		return wire;
 	}
 
+	/// <summary>
+	/// A child trigger across the course at z that reports entries to its owner.
+	/// </summary>
 	static GameObject SimpleTrigger(GameObject owner, string name, float z)
 	{
 		GameObject t = SceneBuilder.Trigger(name, new Vector3(0, 1, z), new Vector3(20, 2, 1));
