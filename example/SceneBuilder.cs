@@ -78,11 +78,11 @@ public class SceneBuilder
 		Box("TerrainEnd", new Vector3(0, -5, 98), new Vector3(20, 10, 64), GroundLayer);
 		Trigger("Pit", new Vector3(0, -6, 63), new Vector3(20, 2, 6)).AddComponent<RespawnTrigger>();
 
-		RespawnPoints = Object("RespawnPoints", "RespawnPoints", Vector3.zero);
+		RespawnPoints = Object("RespawnPoints", "RespawnPoints", new Vector3(0, 0.5f, 0));
 		Child(RespawnPoints, "Start", null).AddComponent<RespawnPoint>();
 		GameObject checkpoint = Child(RespawnPoints, "Checkpoint", null);
 		checkpoint.AddComponent<RespawnPoint>();
-		checkpoint.transform.position = new Vector3(0, 0, 40);
+		checkpoint.transform.position = new Vector3(0, 0.5f, 40);
 
 		Bonus = Trigger("BonusMoney", new Vector3(0, 1, 20), new Vector3(1, 2, 1));
 		Bonus bonus = Bonus.AddComponent<Bonus>();
@@ -180,7 +180,7 @@ public class SceneBuilder
 		MainCamera.AddComponent<FinalCamera>().player = Player;
 		Sounds(MainCamera.AddComponent<AC2_SoundsManager>());
 
-		GameObject rain = Child(MainCamera, "Rain", null);
+		GameObject rain = Child(MainCamera, "Rain", "Atmospheric");
 		rain.AddComponent<ParticleSystem>();
 		AtmosphericFxController weather = MainCamera.AddComponent<AtmosphericFxController>();
 		weather.type = AtmosphericFxController.AtmosphericFxType.Rain;

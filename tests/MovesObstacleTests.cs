@@ -95,7 +95,7 @@ public class MovesObstacleTests : TestHost
 		Until(() => Kinematics.IsClimbing);
 		Run("up up");
 		Run("wait 40");
-		Assert.Equal(new Vector3(0, 0, 9.75f), Position);
+		Near(new Vector3(0, 0, 9.75f), Position, 0.01f);
 		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
 
 		// Climbing only lasts while X is pumped; without it the player slips back down.

@@ -193,7 +193,7 @@ public class MovesSceneryTests : TestHost
 		Run("wait 30");
 		Assert.False(bridge.active);
 		Run("wait 140");
-		Assert.InRange(Vector3.Distance(new Vector3(0, 0, 50), At), 0f, 0.1f);
+		Near(new Vector3(0, 0, 50), At, 0.1f);
 		Assert.False(bridge.active);
 
 		Run("click btQuit");

@@ -358,7 +358,6 @@ public class PresentationTests : TestHost
 			AtmosphericFxController weather = s.MainCamera.GetComponent<AtmosphericFxController>();
 			weather.playOnAwake = false;
 			rain = weather.AtmosphericFxs[0];
-			rain.tag = "Atmospheric";
 			SceneBuilder.Trigger("Weather", new Vector3(0, 1, 25), new Vector3(20, 2, 40)).AddComponent<AtmosphericTrigger>();
 			SceneBuilder.Trigger("Shelter", new Vector3(0, 1, 15), new Vector3(20, 2, 4)).AddComponent<RainCollider>();
 			GameObject house = SceneBuilder.Object("House", null, new Vector3(0, 0, 30));

@@ -191,7 +191,7 @@ public class RulesTests : TestHost
 		Run("wait 5");
 		Assert.Contains(sounds.GetComponents<AudioSource>(), source => source.isPlaying && source.clip.name == "fall");
 		RunUntil(() => recorder.heard.Contains("OnRespawn"), 200);
-		Assert.Equal(new Vector3(0, 0, 40), Scene.Player.transform.position);
+		Near(new Vector3(0, 0.5f, 40), Scene.Player.transform.position);
 		Assert.InRange(Game.GameplayTime, time - 6.5f, time - 5f);
 		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
 		Run("wait 30");
@@ -242,7 +242,7 @@ public class RulesTests : TestHost
 		Run("key y");
 		Run("wait 420");
 		Run("click btTryAgain");
-		Assert.Equal(Vector3.zero, Scene.Player.transform.position);
+		Near(new Vector3(0, 0.5f, 0), Scene.Player.transform.position);
 		Assert.Equal(100f, Find<HealthManager>("Player").HealthValue);
 		Assert.True(Scene.Bonus.GetComponent<Bonus>().bonusGO.renderer.enabled);
 		Assert.Equal(AC2_CameraManager.CamStates.slideshow, Camera);

@@ -62,6 +62,11 @@ public abstract class TestHost : IDisposable
 	protected AC2_CameraManager.CamStates Camera { get { return Find<AC2_CameraManager>("MainCamera").CamState; } }
 	protected SBS.Core.TimeSource Clock { get { return TimeManager.Instance.MasterSource; } }
 
+	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)
+	{
+		Assert.True(Vector3.Distance(expected, actual) <= tolerance, "expected " + expected + ", was " + actual);
+	}
+
 	public void Dispose()
 	{
 		File.Delete(prefsFile);
