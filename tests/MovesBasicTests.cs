@@ -175,4 +175,176 @@ public class MovesBasicTests : TestHost
 		Assert.True(Position.y < 0.15f);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
+
+	[Fact]
+	public void ReleasingTheArrowsInTheAirKeepsTheRunUntilLanding()
+	{
+		Play();
+		Run("down up");
+		Run("wait 60");
+		Run("key x");
+		Run("wait 2");
+		Run("up up");
+		Run("wait 20");
+		Assert.False(Kinematics.IsOnGround);
+		Assert.Equal(10f, Kinematics.Velocity.z, 1);
+		Until(() => Kinematics.IsOnGround);
+		Run("wait 30");
+		Vector3 stop = Position;
+		Run("wait 10");
+		Assert.True(Vector3.Distance(stop, Position) < 0.05f);
+	}
+
+	[Fact]
+	public void XAtALowHurdleVaultsOverIt()
+	{
+		GameObject hurdle = null;
+		PlayWith(s => hurdle = Solid("Hurdle", new Vector3(0, 0.5f, 12), new Vector3(4, 1, 0.5f), false, PlayerSpecialMoves.VaultType.Vault1 | PlayerSpecialMoves.VaultType.VaultLong1));
+		Run("down up");
+		Until(() => Position.z > 9.5f);
+		Run("key x");
+		Assert.Equal(new[] { "OnVault Vault1" }, recorder.heard);
+		Assert.True(Kinematics.IsVaulting);
+		Assert.True(hurdle.GetComponent<BoxCollider>().isTrigger);
+
+		Until(() => !Kinematics.IsVaulting, 40);
+		Assert.Equal(new[] { "OnVault Vault1", "OnEndVault" }, recorder.heard);
+		Assert.True(Position.z > 12.5f);
+		Assert.True(Kinematics.IsOnGround);
+		Assert.False(hurdle.GetComponent<BoxCollider>().isTrigger);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void AHurdleVaultsByItsDepthAndATallOneIsJumpedAt()
+	{
+		PlayWith(s =>
+		{
+			Solid("Long", new Vector3(0, 0.5f, 14), new Vector3(4, 1, 4), false, PlayerSpecialMoves.VaultType.Vault1 | PlayerSpecialMoves.VaultType.VaultLong1);
+			Solid("Tall", new Vector3(0, 0.75f, 30), new Vector3(4, 1.5f, 0.5f), false, PlayerSpecialMoves.VaultType.Vault1);
+		});
+		Run("down up");
+		Until(() => Position.z > 10.5f);
+		Run("key x");
+		Until(() => Position.z > 27.5f);
+		Assert.Equal(new[] { "OnVault VaultLong1", "OnEndVault" }, recorder.heard);
+		Run("key x");
+		Until(() => !Kinematics.IsOnGround, 3);
+		Until(() => Kinematics.IsOnGround);
+		Assert.Equal(2, recorder.heard.Count);
+		Assert.True(Position.z < 29.75f);
+	}
+
+	[Fact]
+	public void JumpingAtAHighWallGrabsItsEdgeAndPumpingXPullsUpOnTop()
+	{
+		PlayWith(s => Solid("Wall", new Vector3(0, 1.25f, 13.5f), new Vector3(4, 2.5f, 3), true));
+		Run("down up");
+		Until(() => Position.z > 9.5f);
+		Run("key x");
+		Until(() => Kinematics.IsGrabbing, 30);
+		Run("up up");
+		Assert.Equal(new[] { "OnGrab Wall" }, recorder.heard);
+		Assert.InRange(Position.y, 0.45f, 0.5f);
+
+		Run("wait 80");
+		Assert.True(Kinematics.IsGrabbing);
+		for (int i = 0; i < 12 && Kinematics.IsGrabbing; i++)
+		{
+			Run("key x");
+			Run("wait 5");
+		}
+		Until(() => !Kinematics.IsGrabbing, 60);
+		Assert.Equal(new[] { "OnGrab Wall", "OnEndGrab" }, recorder.heard);
+		Run("wait 20");
+		Assert.True(Kinematics.IsOnGround);
+		Assert.InRange(Position.y, 2.5f, 2.6f);
+		Assert.InRange(Position.z, 12.5f, 15f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void WalkingIntoAWallGrabsNothingUntilAJump()
+	{
+		PlayWith(s => Solid("Wall", new Vector3(0, 1, 13.5f), new Vector3(4, 2, 3), true));
+		Run("down up");
+		Until(() => Position.z > 11.4f);
+		Run("wait 20");
+		Assert.Empty(recorder.heard);
+		Assert.True(Kinematics.IsOnGround);
+		Run("up up");
+		Run("key x");
+		Until(() => Kinematics.IsGrabbing, 20);
+		Assert.Equal(new[] { "OnGrab Wall" }, recorder.heard);
+	}
+
+	[Fact]
+	public void BarbedWireCrawlsOnAlternatingArrowsAndEndsWhenLeavingIt()
+	{
+		GameObject cover = null;
+		PlayWith(s =>
+		{
+			GameObject wire = SceneBuilder.Trigger("Wire", new Vector3(0, 1, 15), new Vector3(4, 2, 6));
+			wire.AddComponent<Obstacle>();
+			wire.AddComponent<Barbedwire>();
+			cover = SceneBuilder.Child(wire, "JumpCollision", null);
+			cover.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+			cover.transform.position = new Vector3(0, 1.5f, 15);
+		});
+		Run("down up");
+		Until(() => Kinematics.IsCrawling);
+		Run("up up");
+		Assert.Equal(new[] { "OnCrawl Wire" }, recorder.heard);
+		Assert.False(cover.active);
+		Run("wait 60");
+		float z = Position.z;
+		Run("wait 20");
+		Assert.Equal(z, Position.z, 3);
+
+		for (int i = 0; i < 80 && Kinematics.IsCrawling; i++)
+		{
+			Run(i % 2 == 0 ? "key left" : "key right");
+			Run("wait 3");
+		}
+		Assert.Equal(new[] { "OnCrawl Wire", "OnEndCrawl" }, recorder.heard);
+		Assert.True(Position.z > 18.5f);
+		Assert.True(cover.active);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void LandingOnTheBalanceBarBalancesWithTheArrowsUntilItsEnd()
+	{
+		PlayWith(BalanceBeam);
+		JumpOnTheBeam();
+		Assert.Equal(new[] { "OnBalance Beam" }, recorder.heard);
+		Assert.Equal(0.5f, Position.y, 3);
+		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
+
+		for (int i = 0; i < 300 && Kinematics.IsBalancing; i++)
+			Run(Ui.mcBalanceArrow.x > 0 ? "key left" : "key right");
+		Assert.Equal(new[] { "OnBalance Beam", "OnEndBalance" }, recorder.heard);
+		Assert.InRange(Position.z, 28.4f, 29f);
+		Assert.Equal(0f, Position.x, 3);
+		Assert.DoesNotContain("KEEP YOUR BALANCE", host.Screen());
+		Until(() => Kinematics.IsOnGround && Position.y < 0.15f);
+		Assert.Equal(0, EngineHost.ErrorCount);
+	}
+
+	[Fact]
+	public void WithoutCorrectionTheBalanceTipsOverAndAKeyHeldOnMountingIsIgnored()
+	{
+		PlayWith(BalanceBeam);
+		Run("down up");
+		Until(() => Position.z > 21.2f);
+		Run("down left");
+		Until(() => Kinematics.IsBalancing, 10);
+		Run("up up");
+		Until(() => !Kinematics.IsBalancing, 150);
+		Assert.Equal(new[] { "OnBalance Beam", "FallFromBalanceBar 1" }, recorder.heard);
+		Run("up left");
+		Until(() => Kinematics.IsOnGround && Position.y < 0.15f);
+		Assert.True(Position.x > 1);
+		Assert.DoesNotContain("KEEP YOUR BALANCE", host.Screen());
+	}
 }
