@@ -581,6 +581,7 @@ public class PlayerInputs : MonoBehaviour
 	
 	void OnEndCrawl()
 	{
+		finishCrawlTime = TimeManager.Instance.MasterSource.TotalTime;
 	}
 	
 	void OnEndLadderStair()

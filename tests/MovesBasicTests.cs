@@ -309,6 +309,8 @@ public class MovesBasicTests : TestHost
 		Assert.Equal(new[] { "OnCrawl Wire", "OnEndCrawl" }, recorder.heard);
 		Assert.True(Position.z > 18.5f);
 		Assert.True(cover.active);
+		Run("wait 30");
+		Assert.InRange(Position.z, 20.5f, 21.5f);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
