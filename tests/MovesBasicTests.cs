@@ -53,17 +53,27 @@ public class MovesBasicTests : TestHost
 		Assert.True(condition(), "not reached by frame " + EngineHost.FrameCount);
 	}
 
-	static GameObject Placed(GameObject go, Obstacle obstacle, bool isGrab, PlayerSpecialMoves.VaultType vaults)
+	static GameObject Solid(string name, Vector3 center, Vector3 size, bool isGrab, PlayerSpecialMoves.VaultType vaults = PlayerSpecialMoves.VaultType.None)
 	{
+		GameObject go = SceneBuilder.Box(name, center, size, 0);
+		Obstacle obstacle = go.AddComponent<Obstacle>();
 		obstacle.IsGrab = isGrab;
 		obstacle.validVaults = vaults;
 		return go;
 	}
 
-	static GameObject Solid(string name, Vector3 center, Vector3 size, bool isGrab, PlayerSpecialMoves.VaultType vaults = PlayerSpecialMoves.VaultType.None)
+	/// <summary>
+	/// Barbed wire over z 12..18 with its cover, the solid JumpCollision, at y 1..2 over z 13..17.
+	/// </summary>
+	static GameObject Wire(SceneBuilder s)
 	{
-		GameObject go = SceneBuilder.Box(name, center, size, 0);
-		return Placed(go, go.AddComponent<Obstacle>(), isGrab, vaults);
+		GameObject wire = SceneBuilder.Trigger("Wire", new Vector3(0, 1, 15), new Vector3(4, 2, 6));
+		wire.AddComponent<Obstacle>();
+		wire.AddComponent<Barbedwire>();
+		GameObject cover = SceneBuilder.Child(wire, "JumpCollision", null);
+		cover.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+		cover.transform.position = new Vector3(0, 1.5f, 15);
+		return cover;
 	}
 
 	/// <summary>
@@ -80,18 +90,6 @@ public class MovesBasicTests : TestHost
 		GameObject bar = SceneBuilder.Trigger("Beam", new Vector3(0, 0.5f, 25), new Vector3(1, 1, 6));
 		bar.AddComponent<Obstacle>();
 		bar.AddComponent<BalanceBar>();
-	}
-
-	/// <summary>
-	/// Runs at the beam and jumps so as to land on it.
-	/// </summary>
-	void JumpOnTheBeam()
-	{
-		Run("down up");
-		Until(() => Position.z > 15);
-		Run("key x");
-		Until(() => Kinematics.IsBalancing);
-		Run("up up");
 	}
 
 	[Fact]
@@ -282,15 +280,7 @@ public class MovesBasicTests : TestHost
 	public void BarbedWireCrawlsOnAlternatingArrowsAndEndsWhenLeavingIt()
 	{
 		GameObject cover = null;
-		PlayWith(s =>
-		{
-			GameObject wire = SceneBuilder.Trigger("Wire", new Vector3(0, 1, 15), new Vector3(4, 2, 6));
-			wire.AddComponent<Obstacle>();
-			wire.AddComponent<Barbedwire>();
-			cover = SceneBuilder.Child(wire, "JumpCollision", null);
-			cover.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
-			cover.transform.position = new Vector3(0, 1.5f, 15);
-		});
+		PlayWith(s => cover = Wire(s));
 		Run("down up");
 		Until(() => Kinematics.IsCrawling);
 		Run("up up");
@@ -315,10 +305,30 @@ public class MovesBasicTests : TestHost
 	}
 
 	[Fact]
+	public void JumpingIntoTheWireCrawlsOnlyOnceLanded()
+	{
+		PlayWith(s => Wire(s));
+		Run("down up");
+		Until(() => Position.z > 10.5f);
+		Run("key x");
+		Until(() => Position.z > 11.6f);
+		Assert.False(Kinematics.IsOnGround);
+		Until(() => Kinematics.IsOnGround);
+		Assert.True(Position.y < 0.15f);
+		Assert.True(Kinematics.IsCrawling);
+		Assert.Equal(new[] { "OnCrawl Wire" }, recorder.heard);
+		Assert.InRange(Position.z, 12f, 12.5f);
+	}
+
+	[Fact]
 	public void LandingOnTheBalanceBarBalancesWithTheArrowsUntilItsEnd()
 	{
 		PlayWith(BalanceBeam);
-		JumpOnTheBeam();
+		Run("down up");
+		Until(() => Position.z > 15);
+		Run("key x");
+		Until(() => Kinematics.IsBalancing);
+		Run("up up");
 		Assert.Equal(new[] { "OnBalance Beam" }, recorder.heard);
 		Assert.Equal(0.5f, Position.y, 3);
 		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
