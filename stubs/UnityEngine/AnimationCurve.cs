@@ -93,39 +93,5 @@ namespace UnityEngine
 			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
 		}
 
-		// Tangent of the new key is the slope between its neighbours (flat at the ends); -1 if a
-		// key already exists at that time.
-		public int AddKey(float time, float value)
-		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < time)
-			{
-				i++;
-			}
-			if (i < m_Keys.Count && m_Keys[i].time == time)
-			{
-				return -1;
-			}
-			float tangent = 0f;
-			if (i > 0 && i < m_Keys.Count)
-			{
-				Keyframe prev = m_Keys[i - 1];
-				Keyframe next = m_Keys[i];
-				tangent = (next.value - prev.value) / (next.time - prev.time);
-			}
-			m_Keys.Insert(i, new Keyframe(time, value, tangent, tangent));
-			return i;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID() { return id; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -44,8 +42,6 @@ namespace UnityEngine
 			if (obj == null) return;
 			EngineHost.ScheduleDestroy(obj, t);
 		}
-
-		public static void DestroyImmediate(Object obj) { if (obj != null) obj.DestroyNow(); }
 
 		internal virtual void DestroyNow() { destroyed = true; }
 
@@ -252,14 +248,6 @@ namespace UnityEngine
 		}
 
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.Objects)
-				if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
 
 		bool dying;
 

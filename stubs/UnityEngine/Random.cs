@@ -39,19 +39,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * MathF.Cbrt(value); }
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, 2f * MathF.PI);
-				float r = MathF.Sqrt(value);
-				return new Vector2(r * MathF.Cos(angle), r * MathF.Sin(angle));
-			}
-		}
 	}
 }

@@ -104,12 +104,6 @@ namespace UnityEngine
 			return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= width || y >= height) return;
-			pixels[y * width + x] = Stored(color);
-		}
-
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
 		public void SetPixels(Color[] colors)
@@ -123,7 +117,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f;
 	}
 
 	// Plays from creation when playOnAwake is left true; Play and Stop set the state explicitly.

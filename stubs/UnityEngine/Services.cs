@@ -98,7 +98,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 
 		public static float GetAxisRaw(string axis)
 		{
@@ -106,8 +105,6 @@ namespace UnityEngine
 			if (axis == "Vertical") return Axis(KeyCode.UpArrow, KeyCode.W) - Axis(KeyCode.DownArrow, KeyCode.S);
 			throw new ArgumentException("Input Axis " + axis + " is not setup.");
 		}
-
-		public static float GetAxis(string axis) { return GetAxisRaw(axis); }
 
 		static float Axis(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
 	}
@@ -196,7 +193,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Write(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { EngineHost.Write("WARNING: " + message); }
 
 		public static void LogError(object message)
 		{

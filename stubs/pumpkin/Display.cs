@@ -104,8 +104,6 @@ namespace pumpkin.display
 		public MovieClip(string symbolPath) { symbol = symbolPath; }
 
 		public string symbolPath { get { return symbol; } }
-		public int currentFrame { get { return frame; } }
-		public int totalFrames { get { return frames; } }
 		public bool isPlaying { get { return playing; } }
 
 		// The label of the current frame or the nearest one before it; null when there is none.
