@@ -60,8 +60,7 @@ public class FollowCharacter : MonoBehaviour
 		float dt = Time.fixedDeltaTime;
 		pivot = Vector3.SmoothDamp(pivot, player.transform.position, ref pivotVelocity, pivotSmoothTime, Mathf.Infinity, dt);
 
-		// The offsets move from where they were to the wanted ones over the blend duration.
-		float t = blendStartTime < 0.0f || blendDuration <= 0.0f ? 1.0f : Mathf.Clamp01((time - blendStartTime) / blendDuration);
+		float t = BlendProgress(time);
 		Vector3 source = Vector3.Lerp(fromSource, toSource, t);
 		Vector3 target = Vector3.Lerp(fromTarget, toTarget, t);
 
@@ -86,10 +85,18 @@ public class FollowCharacter : MonoBehaviour
 	{
 	}
 
+	/// <summary>
+	/// How far the offsets have moved from where they were to the wanted ones, 0 to 1.
+	/// </summary>
+	protected float BlendProgress(float time)
+	{
+		return blendStartTime < 0.0f || blendDuration <= 0.0f ? 1.0f : Mathf.Clamp01((time - blendStartTime) / blendDuration);
+	}
+
 	protected void BlendTo(Vector3 source, Vector3 target, float duration)
 	{
 		float time = TimeManager.Instance.MasterSource.TotalTime;
-		float t = blendStartTime < 0.0f || blendDuration <= 0.0f ? 1.0f : Mathf.Clamp01((time - blendStartTime) / blendDuration);
+		float t = BlendProgress(time);
 		fromSource = Vector3.Lerp(fromSource, toSource, t);
 		fromTarget = Vector3.Lerp(fromTarget, toTarget, t);
 		toSource = source;

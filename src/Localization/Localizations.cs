@@ -18,19 +18,7 @@ public class Localizations : MonoBehaviour
 
 	protected Dictionary<string, Dictionary<string, string>> strings;
 
-	public static Localizations Instance
-	{
-		get
-		{
-			if (instance == null)
-			{
-				GameObject go = new GameObject("Localizations");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<Localizations>();
-			}
-			return instance;
-		}
-	}
+	public static Localizations Instance { get { return Persistent.Instance(ref instance); } }
 
 	public void initialize()
 	{

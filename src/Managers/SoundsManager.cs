@@ -16,19 +16,7 @@ public class SoundsManager : MonoBehaviour
 	protected AudioSource musicSource;
 	protected List<AudioSource> playedSources = new List<AudioSource>();
 
-	public static SoundsManager Instance
-	{
-		get
-		{
-			if (instance == null)
-			{
-				GameObject go = new GameObject("SoundsManager");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<SoundsManager>();
-			}
-			return instance;
-		}
-	}
+	public static SoundsManager Instance { get { return Persistent.Instance(ref instance); } }
 
 	public bool SoundsActive
 	{

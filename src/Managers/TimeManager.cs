@@ -11,19 +11,7 @@ public class TimeManager : MonoBehaviour
 	protected SBS.Core.TimeSource masterSource = new SBS.Core.TimeSource();
 	protected bool wasPaused;
 
-	public static TimeManager Instance
-	{
-		get
-		{
-			if (instance == null)
-			{
-				GameObject go = new GameObject("TimeManager");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<TimeManager>();
-			}
-			return instance;
-		}
-	}
+	public static TimeManager Instance { get { return Persistent.Instance(ref instance); } }
 
 	public SBS.Core.TimeSource MasterSource { get { return masterSource; } }
 
