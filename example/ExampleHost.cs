@@ -29,23 +29,21 @@ public class ExampleHost
 	{
 		string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) return "";
-		int count = words.Length > 2 ? int.Parse(words[2]) : words.Length > 1 ? ParseOr(words[1], 1) : 1;
-		switch (words[0].ToLowerInvariant())
+		string command = words[0].ToLowerInvariant();
+		switch (command)
 		{
 			case "wait":
-				EngineHost.Step(count);
+				EngineHost.Step(int.Parse(words[1]));
 				break;
 			case "key":
 				Input.SetKey(Input.KeyFromName(words[1]), true);
-				EngineHost.Step(words.Length > 2 ? count : 1);
+				EngineHost.Step(words.Length > 2 ? int.Parse(words[2]) : 1);
 				Input.SetKey(Input.KeyFromName(words[1]), false);
 				EngineHost.Step();
 				break;
 			case "down":
-				Input.SetKey(Input.KeyFromName(words[1]), true);
-				break;
 			case "up":
-				Input.SetKey(Input.KeyFromName(words[1]), false);
+				Input.SetKey(Input.KeyFromName(words[1]), command == "down");
 				break;
 			case "click":
 				if (!Click(words[1])) return "no button " + words[1] + " on the screen\n";
@@ -54,12 +52,6 @@ public class ExampleHost
 				return "unknown command: " + line + "\n";
 		}
 		return NewLog() + Screen();
-	}
-
-	static int ParseOr(string text, int fallback)
-	{
-		int value;
-		return int.TryParse(text, out value) ? value : fallback;
 	}
 
 	/// <summary>

@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal bool done;
 		internal object waitFor;
 		internal int resumeFrame;
 
@@ -215,12 +214,10 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); more = false; }
 			if (!more)
 			{
-				c.done = true;
 				coroutines.Remove(c);
 				return;
 			}
 			object y = c.routine.Current;
-			if (y is IEnumerator) y = c.owner.StartCoroutine((IEnumerator)y);
 			c.waitFor = y;
 			c.resumeFrame = endOfFrame || !(y is WaitForEndOfFrame) ? Time.frameCount + 1 : Time.frameCount;
 		}
@@ -230,7 +227,6 @@ namespace UnityEngine
 			object y = c.waitFor;
 			if (y is WaitForEndOfFrame) return endOfFrame && Time.frameCount >= c.resumeFrame;
 			if (endOfFrame) return false;
-			if (y is Coroutine) return ((Coroutine)y).done;
 			if (y is AsyncOperation) return ((AsyncOperation)y).isDone;
 			if (y is WWW) return ((WWW)y).isDone;
 			return Time.frameCount >= c.resumeFrame;
@@ -240,7 +236,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in coroutines.ToArray())
 			{
-				if (c.done || !coroutines.Contains(c)) continue;
+				if (!coroutines.Contains(c)) continue;
 				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { coroutines.Remove(c); continue; }
 				if (Ready(c)) Advance(c);
 			}

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (SendMessage, BroadcastMessage and the script callbacks): methods are
 // found by name on the scripts, private ones included, as the engine does.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -74,18 +73,16 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static object Invoke(Component c, MethodInfo m, object[] args)
+		// An exception in a script is logged and the caller goes on, as in the engine.
+		internal static void Invoke(Component c, MethodInfo m, object[] args)
 		{
 			try
 			{
-				object result = m.Invoke(c, args);
-				if (result is IEnumerator && c is MonoBehaviour) ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
-				return result;
+				m.Invoke(c, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				Debug.LogException(e.InnerException);
-				return null;
 			}
 		}
 

@@ -51,22 +51,10 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.persistent = true;
 		}
 
+		// The game instantiates prefab objects only.
 		public static Object Instantiate(Object original)
 		{
-			GameObject go = original as GameObject;
-			if (go != null) return go.Clone(null);
-			Component c = original as Component;
-			if (c != null) return c.gameObject.Clone(null).GetComponent(c.GetType());
-			return (Object)original.MemberwiseClone();
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Instantiate(original);
-			Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return o;
+			return ((GameObject)original).Clone(null);
 		}
 
 		public static Object[] FindObjectsOfType(Type type)
@@ -104,11 +92,6 @@ namespace UnityEngine
 			tr.Attach(this);
 			components.Add(tr);
 			EngineHost.Register(this);
-		}
-
-		public GameObject(string name, params Type[] types) : this(name)
-		{
-			foreach (Type t in types) AddComponent(t);
 		}
 
 		public Transform transform { get { return tr; } }
@@ -160,13 +143,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in components)
 				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
 			return null;
 		}
 
