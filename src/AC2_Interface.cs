@@ -1385,8 +1385,11 @@ public class AC2_Interface : FiniteStateMachine
     tfEnergyScore.text = (gameHealth*10).ToString();
     tfTotalScore.text = totalGameScore.ToString();
 
-    // Only an exactly full bar earns the extra 500. The total is then saved when the animation
-    // reaches "end", not here, so leaving the page before that frame never adds those 500 points.
+    // The level's total is saved here. Only an exactly full bar earns the extra 500, added and saved
+    // again when the animation reaches "end", so leaving the page before that frame misses only those 500.
+    playerData.SetTotalScore(totalGameScore);
+    playerData.Save();
+    gameManager.Score = playerData.GetTotalScore();
     if(gameHealth == 100)
     {
       mcReward500.visible = true;
@@ -1400,12 +1403,6 @@ public class AC2_Interface : FiniteStateMachine
       playerData.Save();
       gameManager.Score = playerData.GetTotalScore();
       });
-    }
-    else
-    {
-      playerData.SetTotalScore(totalGameScore);
-      playerData.Save();
-      gameManager.Score = playerData.GetTotalScore();
     }
     // NextLevel runs right away, before the deferred 500 bonus save. That later Save also stores
     // the already advanced level, which is harmless.

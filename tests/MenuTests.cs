@@ -180,6 +180,19 @@ public class MenuTests : TestHost
 	}
 
 	[Fact]
+	public void LeavingTheRewardPageAtOnceKeepsTheLevelsTotalWithoutThe500()
+	{
+		Play();
+		FinishLevel();
+		int total = (int)Game.GameplayTime * 20 + 1000;
+		Run("key space");
+		Run("wait 30");
+		Assert.Equal("level_2", Application.loadedLevelName);
+		Assert.Equal(total, Game.Score);
+		Assert.Equal(total, PlayerPrefs.GetInt("ts"));
+	}
+
+	[Fact]
 	public void TimeoutShowsTheNegativePageAndTryAgainPlaysAgain()
 	{
 		Play();
