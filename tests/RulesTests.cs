@@ -253,6 +253,13 @@ public class RulesTests : TestHost
 	public void DeveloperKeysDoWhatTheirLinesSay()
 	{
 		Play();
+		Run("key 2");
+		int frames = Time.frameCount;
+		float left = Game.GameplayTime;
+		Run("wait 5");
+		Assert.Equal(frames + 5, Time.frameCount);
+		Assert.True(Game.GameplayTime < left);
+		Play();
 		Run("key 1");
 		Assert.Equal(0.05f, Clock.TimeMultiplier);
 		Assert.Equal(0.001f, Time.fixedDeltaTime, 5);

@@ -10,7 +10,9 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime;
-		public static float fixedDeltaTime = 0.02f;
+		// The engine keeps its physics step above a small minimum, whatever the game sets.
+		public static float fixedDeltaTime { get { return fixedStep; } set { fixedStep = Math.Max(value, 0.0001f); } }
+		static float fixedStep = 0.02f;
 		public static float time;
 		public static float fixedTime;
 		public static float realtimeSinceStartup;
