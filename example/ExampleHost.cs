@@ -55,7 +55,7 @@ public class ExampleHost
 	}
 
 	/// <summary>
-	/// A mouse click on a shown clip: down, up and click events, then a frame.
+	/// A mouse click on the topmost shown clip of that name: down, up and click events, then a frame.
 	/// </summary>
 	public bool Click(string name)
 	{
@@ -72,7 +72,7 @@ public class ExampleHost
 
 	public static MovieClip Find(DisplayObjectContainer container, string name)
 	{
-		for (int i = 0; i < container.numChildren; i++)
+		for (int i = container.numChildren - 1; i >= 0; i--)
 		{
 			DisplayObject child = container.getChildAt(i);
 			if (!child.IsShown()) continue;

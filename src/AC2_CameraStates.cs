@@ -185,7 +185,7 @@ public class AC2_CameraStates : MonoBehaviour
 				break;
 				
 			case 2:
-				this.slideShowCameras = new int[] { 3, 4, 2, 3 };
+				this.slideShowCameras = new int[] { 3, 4, 2, 1 };
 				break;
 		}
 		

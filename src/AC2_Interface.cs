@@ -1162,7 +1162,7 @@ public class AC2_Interface : FiniteStateMachine
 
     localizationUtils.AddTranslationButton(btPlaySP, "{sp_play}", LocalizedButton.Alignment.center, ingameTextColor, true);
     localizationUtils.AddTranslationButton(btContinueSP, "{sp_continue}", LocalizedButton.Alignment.center, buttonsTextColor, true);
-    btContinueSP.visible = playerData.GetCurrentLevel() >= 1;
+    btContinueSP.visible = playerData.GetCurrentLevel() >= 1 && playerData.GetCurrentLevel() < LevelsCount;
 
     mcNorronorLogo = mcStartpage.getChildByName<MovieClip>("mcNorronor");
     if (!mcNorronorLogo.hasEventListener(MouseEvent.CLICK))
@@ -1735,15 +1735,17 @@ public class AC2_Interface : FiniteStateMachine
 
   
   /// <summary>
-  /// There is no duplicate check. Calling it twice on one clip adds the handlers twice, and a click
-  /// then runs twice.
+  /// Listeners are added only when missing, so a page's buttons set up again do not stack handlers.
   /// </summary>
   public void SetupButton(MovieClip mc)
   {
     mc.gotoAndStop("up");
-    mc.addEventListener(MouseEvent.MOUSE_DOWN, OnBtnsClick); 
-    mc.addEventListener(MouseEvent.MOUSE_ENTER, OnBtnsEnter); 
-    mc.addEventListener(MouseEvent.MOUSE_LEAVE, OnBtnsLeave);    
+    if(!mc.hasEventListener(MouseEvent.MOUSE_DOWN))
+      mc.addEventListener(MouseEvent.MOUSE_DOWN, OnBtnsClick); 
+    if(!mc.hasEventListener(MouseEvent.MOUSE_ENTER))
+      mc.addEventListener(MouseEvent.MOUSE_ENTER, OnBtnsEnter); 
+    if(!mc.hasEventListener(MouseEvent.MOUSE_LEAVE))
+      mc.addEventListener(MouseEvent.MOUSE_LEAVE, OnBtnsLeave);    
   }
   public void DisableButton(MovieClip mc)
   {
@@ -1845,8 +1847,7 @@ public class AC2_Interface : FiniteStateMachine
 
   private void EnableBtnHelp(bool _enable)
   {
-    // Guarded so the listeners are never added twice; SetupButton adds them with no duplicate
-    // check.
+    // Acts only when the state changes.
     if(btHelpEnabled != _enable)
     {
       if(_enable)
@@ -1962,7 +1963,7 @@ public class AC2_Interface : FiniteStateMachine
     {
       if(dropsCounter < 6)
       {
-        for(int i=0; i<3;i++)
+        for(int i=0; i<3 && dropsCounter < 6;i++)
           CreateMudDrop((int)UnityEngine.Random.Range(0, Screen.width), (int)UnityEngine.Random.Range(0,Screen.height));
       }
       mcScreenDirt.alpha = mudFactor;
@@ -2234,12 +2235,22 @@ public class AC2_Interface : FiniteStateMachine
       case "btSoundOff":
         btSoundOff.visible = false;
         btSoundOn.visible = true;
+        if(btHelpSoundOff != null)
+        {
+          btHelpSoundOff.visible = false;
+          btHelpSoundOn.visible = true;
+        }
         SoundsManager.Instance.SoundsActive = true;
         SoundsManager.Instance.MusicActive = true;
         break;
       case "btSoundOn":
         btSoundOff.visible = true;
         btSoundOn.visible = false;
+        if(btHelpSoundOff != null)
+        {
+          btHelpSoundOff.visible = true;
+          btHelpSoundOn.visible = false;
+        }
         SoundsManager.Instance.SoundsActive = false;
         SoundsManager.Instance.MusicActive = false;
         break;

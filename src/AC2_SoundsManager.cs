@@ -271,7 +271,7 @@ public class AC2_SoundsManager : MonoBehaviour
 					g.clip = hurryUp;
 					break;
 				default:
-					break;
+					return;
 			}
 			
 			SoundsManager.Instance.PlaySource(g);

@@ -8,6 +8,10 @@ public class CheatsManager : MonoBehaviour {
 		
 		protected float prevFixedDeltaTime;
 		
+		void Awake() {
+			prevFixedDeltaTime = Time.fixedDeltaTime;
+		}
+
 		void OnLevelStarted_Managers() {
 				
 		}
@@ -17,13 +21,12 @@ public class CheatsManager : MonoBehaviour {
 			
 		if (Input.GetKeyDown("1")) { // ralenty
 			TimeManager.Instance.MasterSource.TimeMultiplier = 0.05f;
-			prevFixedDeltaTime = Time.fixedDeltaTime;
-			Time.fixedDeltaTime = Time.fixedDeltaTime * 0.05f;
+			Time.fixedDeltaTime = prevFixedDeltaTime * 0.05f;
 
 		}
 				
 		if (Input.GetKeyDown("2")) {
-			// Restores normal speed and the physics step saved by key 1.
+			// Restores normal speed and the physics step saved in Awake.
 			TimeManager.Instance.MasterSource.TimeMultiplier = 1.0f;
 			Time.fixedDeltaTime = prevFixedDeltaTime;
 		}

@@ -42,9 +42,9 @@ public class HealthManager : MonoBehaviour
     /// <param name="howMuch"></param>
     void NotifyHealthChanged(float howMuch)
     {
-        // Clamping happens after the heal sync, so a heal syncs the trailing bar to the unclamped
-        // value, e.g. 90 + 20 gives 110 for the fake bar until it drains back.
+        // Clamped before the heal sync, so a heal never lifts the trailing bar above 100.
         healthValue += howMuch;
+        healthValue = Mathf.Clamp(healthValue, 0f, 100f);
 
         // Sync fake to health on heal
         if(howMuch > 0.0f)
@@ -55,8 +55,6 @@ public class HealthManager : MonoBehaviour
 
         // Any change restarts the trailing delay, so repeated hits keep the white bar still.
         fakeBarMoving = false;
-        
-        healthValue = Mathf.Clamp(healthValue, 0f, 100f);
 
         float currentTime = TimeManager.Instance.MasterSource.TotalTime;
 

@@ -67,5 +67,7 @@ public class VariableTexturesManager : MonoBehaviour {
 			// outlast play.
 			playerMat.mainTexture = prevMainTex;
 		}
+		foreach(Texture2D result in results)
+			Destroy(result);
 	}
 }

@@ -20,6 +20,11 @@ public class MenuTests : TestHost
 		Assert.Contains("btContinueSP/tfLabel: CONTINUE", host.Screen());
 		Assert.Equal(900, Game.Score);
 		Assert.Equal(0, EngineHost.ErrorCount);
+
+		// The last level finished, and its reward page left before the final page: nothing to continue.
+		Save(AC2_Interface.LevelsCount, 900);
+		Start();
+		Assert.DoesNotContain("CONTINUE", host.Screen());
 	}
 
 	[Fact]
