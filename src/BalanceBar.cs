@@ -105,6 +105,7 @@ public class BalanceBar : MonoBehaviour
 	void OnTriggerExit(Collider other)
 	{
 		if (GameObject.FindGameObjectWithTag("GameManagers").GetComponent<AC2_GameManager>().GameOverType == AC2_GameManager.GameOverTypes.Timeout) return;
+		if(!other.name.Contains("PlayerGO")) return;
 		// Leaving ends the trick camera only while a special camera is active. In normal or
 		// interpolate mode there is nothing to end.
 		if (cameraManager.CamState!=AC2_CameraManager.CamStates.follow && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate)

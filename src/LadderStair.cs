@@ -80,12 +80,14 @@ public class LadderStair : MonoBehaviour
 
 	void OnTriggerExit(Collider other)
 	{
+		if(!other.name.Contains("PlayerGO")) return;
+		
 		if (cameraManager.CamState!=AC2_CameraManager.CamStates.follow && cameraManager.CamState != AC2_CameraManager.CamStates.interpolate && ladderActive)
 		{
 			cameraManager.SendMessage("OnEndTrickCamera");
 			other.gameObject.GetComponent<PlayerAnimations>().SendMessage("OnLadderStairEnd");
 		}
-		// Cleared on any exit, even when the camera was not switched.
+		// Cleared on any exit of the player, even when the camera was not switched.
 		ladderActive = false;
 		
 	}

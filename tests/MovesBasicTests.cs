@@ -323,7 +323,13 @@ public class MovesBasicTests : TestHost
 	[Fact]
 	public void LandingOnTheBalanceBarBalancesWithTheArrowsUntilItsEnd()
 	{
-		PlayWith(BalanceBeam);
+		GameObject crate = null;
+		PlayWith(s =>
+		{
+			BalanceBeam(s);
+			crate = SceneBuilder.Box("Crate", new Vector3(0, 0.2f, 27), Vector3.one * 0.3f, 0);
+			crate.AddComponent<Rigidbody>().isKinematic = true;
+		});
 		Run("down up");
 		Until(() => Position.z > 15);
 		Run("key x");
@@ -332,6 +338,13 @@ public class MovesBasicTests : TestHost
 		Assert.Equal(new[] { "OnBalance Beam" }, recorder.heard);
 		Assert.Equal(0.5f, Position.y, 3);
 		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
+		// A crate leaving the bar's box neither ends the bar's camera nor throws.
+		Until(() => Camera == AC2_CameraManager.CamStates.obstacleCamera);
+		crate.transform.position += Vector3.right * 5;
+		Run("wait 1");
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
+		Assert.Equal(0, EngineHost.ErrorCount);
 
 		for (int i = 0; i < 300 && Kinematics.IsBalancing; i++)
 			Run(Ui.mcBalanceArrow.x > 0 ? "key left" : "key right");

@@ -136,9 +136,12 @@ public class MovesObstacleTests : TestHost
 	[Fact]
 	public void LadderMovesOnAlternatePressesUntilTheArmsTireAndThePlayerDrops()
 	{
+		GameObject crate = null;
 		Play(s =>
 		{
 			Ladder(s, true);
+			crate = SceneBuilder.Box("Crate", new Vector3(1.8f, 6, 27), Vector3.one * 0.5f, 0);
+			crate.AddComponent<Rigidbody>().isKinematic = true;
 		});
 		Run("down up");
 		Until(() => Kinematics.IsLadding);
@@ -146,7 +149,11 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(ladderStart.position, Position);
 		Run("wait 20");
 		Assert.Equal(ladderStart.position, Position);
+		// A crate leaving the ladder's box neither ends the ladder's camera nor throws.
+		crate.transform.position += Vector3.right * 5;
+		Run("wait 1");
 		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+		Assert.Equal(0, EngineHost.ErrorCount);
 
 		for (int i = 0; i < 20; i++)
 		{
