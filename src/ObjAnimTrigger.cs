@@ -37,14 +37,15 @@ public class ObjAnimTrigger :MonoBehaviour {
 		GetComponent<BoxCollider>().enabled = true;
 		
 		//if there is a animComp, init animation
-		if (objectToAnim != null)
+		if (haveAnimToPlay && objectToAnim != null)
 		{
-			// OnReset rewinds the first frame of the named clip and samples it, so the object is
-			// back in its start pose before the idle clip takes over.
+			// OnReset rewinds the first frame of animToPlay, samples it and stops it, so the object is
+			// back in its start pose before the idle clip (a helicopter's helic_stay) takes over.
 			Animation animoToAnim = objectToAnim.GetComponent<Animation>();
-			animoToAnim.Play("helic_go1");
-			animoToAnim["helic_go1"].normalizedTime = 0.00f;
+			animoToAnim.Play(animToPlay);
+			animoToAnim[animToPlay].normalizedTime = 0.00f;
 			animoToAnim.Sample();
+			animoToAnim.Stop(animToPlay);
 			animoToAnim.Play("helic_stay");
 		}
 	}

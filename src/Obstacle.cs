@@ -112,9 +112,9 @@ public class Obstacle : MonoBehaviour
         {
             animation[fallEndClip].speed = fallEndSpeed;
             animation.CrossFade(fallEndClip, 0.25f);
-            // This is the clip length in seconds at speed 1. For example, a 2 s clip at time 30
-            // gives a deactivation time of 32.
-            animationDuration = animation[fallEndClip].length;
+            // This is the clip length in seconds at fallEndSpeed. For example, a 2 s clip at speed
+            // 2 and time 30 gives a deactivation time of 31.
+            animationDuration = animation[fallEndClip].length / fallEndSpeed;
         }
         // The collider stays off while falling. OnDeactivate and OnReactivate turn it back on.
         collider.enabled = false;

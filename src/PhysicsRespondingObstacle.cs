@@ -21,6 +21,8 @@ public class PhysicsRespondingObstacle : MonoBehaviour
     {
         this.gameObject.transform.position = startPos;
         this.gameObject.transform.rotation = startRot;
+        rigidbody.velocity = Vector3.zero;
+        rigidbody.angularVelocity = Vector3.zero;
     }
 
     void OnRespawn()

@@ -1274,7 +1274,7 @@ public class PlayerKinematics : MonoBehaviour
 		RopePhysics[] ropes = gameObject.GetComponentsInChildren<RopePhysics>();
 		foreach (RopePhysics rope in ropes)
 		{
-			rope.Reset();
+			rope.ResetRope();
 		}
 
 		if (cameraManager.CamState != AC2_CameraManager.CamStates.happy)

@@ -20,7 +20,7 @@ public class RopeNode : MonoBehaviour
     /// <summary>
     /// Puts the node back to the local pose stored in Awake.
     /// </summary>
-    public void Reset()
+    public void ResetPose()
     {
         transform.localPosition = startPosition;
         transform.localRotation = startRotation;

@@ -26,10 +26,10 @@ public class RopePhysics : MonoBehaviour
 	/// Node transforms are reset before Initialize so the particles are rebuilt from the restored
 	/// rest pose, not the simulated one.
 	/// </summary>
-	public void Reset()
+	public void ResetRope()
     {
 		foreach(RopeNode node in nodes)
-			node.Reset();
+			node.ResetPose();
 		Initialize();
 	}
     #endregion

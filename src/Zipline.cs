@@ -147,8 +147,8 @@ public class Zipline : MonoBehaviour
 			
 			//rotation
 			float rot = balance * -10f;
-			// Tilts the handle up to 10 degrees against the balance value.
-			handleTr.rotation = Quaternion.Euler(0f,0f, rot );
+			// Tilts the handle from its start pose up to 10 degrees against the balance value.
+			handleTr.localRotation = Quaternion.Euler(0f,0f, rot ) * handleStartRotation;
 			
 			// Full imbalance of 1 or more ends the ride early.
 			if(Mathf.Abs(balance) >= 1.0f)
