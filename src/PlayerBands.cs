@@ -68,9 +68,11 @@ public class PlayerBands : MonoBehaviour {
 		float angle;
 		Vector3 axis;
 		// Rotation from the previous frame's orientation to this one; ToAngleAxis gives degrees,
-		// hence Deg2Rad, e.g. 90° over 0.5 s gives π rad/s about the axis.
+		// hence Deg2Rad, e.g. 90° over 0.5 s gives π rad/s about the axis. It gives 0..360°, so
+		// a small turn can come back near 360°; it is wrapped to -180..180°.
 		Quaternion diff = anchor.rotation * Quaternion.Inverse(prevRotation);
 		diff.ToAngleAxis(out angle, out axis);
+		if (angle > 180f) angle -= 360f;
 		angularVelocity = axis * angle * Mathf.Deg2Rad * deltaTimeInv;
 
 		prevPosition = anchor.position;

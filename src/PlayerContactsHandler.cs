@@ -75,9 +75,7 @@ public class PlayerContactsHandler : MonoBehaviour {
 	{
 		// {'--- Calculate w_aabb, extend local up direction by AABB's OBB widths in world space
 		Vector3 boxWorldCenter = box.transform.TransformPoint(box.center);
-		Vector3 boxWorldExtents = box.size; 
-		boxWorldExtents.Scale(box.transform.localScale);
-		boxWorldExtents =  box.transform.TransformDirection(boxWorldExtents * 0.5f);
+		Vector3 boxWorldExtents = box.bounds.extents;
 		Vector3 axis = transform.up; // Search upwards
 		float origo = Vector3.Dot(axis, transform.position);
 		float initialValue = Vector3.Dot(axis, boxWorldCenter);
@@ -229,9 +227,9 @@ public class PlayerContactsHandler : MonoBehaviour {
 		int foundIndex = -1;
 		while (first != samples)
 		{
-			// Only near-vertical surfaces count as walls; the first such hit in array order is
+			// Only near-vertical box surfaces count as walls; the first such hit in array order is
 			// used, which need not be the nearest.
-			if (Mathf.Abs(upcomingHits[first].normal.y) < 0.01f)
+			if (Mathf.Abs(upcomingHits[first].normal.y) < 0.01f && upcomingHits[first].collider is BoxCollider)
 			{
 				foundIndex = first;
 				break;

@@ -675,6 +675,7 @@ public class PlayerInputs : MonoBehaviour
 	void OnStopClimbing()
 	{
 		Debug.Log("**** OnStopClimbing");
+		inputsLocked = false;
 		pumpManager.SendMessage("StopPump");		
 	}
 	

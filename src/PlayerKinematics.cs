@@ -1310,8 +1310,11 @@ public class PlayerKinematics : MonoBehaviour
 		
 		this.grabRoping						= false;
 		this.lianaing						= false;
+		if (this.zipLining) this.OnFinishZipline();
 		this.zipLining						= false;
 		this.crawling						= false;
+		if (this.balancing) this.OnEndBalance();
+		if (this.ladding) this.OnEndLadderStair();
 		this.grabbedObstacle				= null;
 		
 		this.lianaAttachTr					= null;

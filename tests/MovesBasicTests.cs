@@ -197,7 +197,12 @@ public class MovesBasicTests : TestHost
 	public void XAtALowHurdleVaultsOverIt()
 	{
 		GameObject hurdle = null;
-		PlayWith(s => hurdle = Solid("Hurdle", new Vector3(0, 0.5f, 12), new Vector3(4, 1, 0.5f), false, PlayerSpecialMoves.VaultType.Vault1 | PlayerSpecialMoves.VaultType.VaultLong1));
+		PlayWith(s =>
+		{
+			hurdle = Solid("Hurdle", new Vector3(0, 0.5f, 12), new Vector3(4, 1, 0.5f), false, PlayerSpecialMoves.VaultType.Vault1 | PlayerSpecialMoves.VaultType.VaultLong1);
+			// A round post beyond it (a character controller is the stand-ins' capsule collider).
+			SceneBuilder.Object("Post", null, new Vector3(0, 1, 14.5f)).AddComponent<CharacterController>();
+		});
 		Run("down up");
 		Until(() => Position.z > 9.5f);
 		Run("key x");
@@ -210,6 +215,12 @@ public class MovesBasicTests : TestHost
 		Assert.True(Position.z > 12.5f);
 		Assert.True(Kinematics.IsOnGround);
 		Assert.False(hurdle.GetComponent<BoxCollider>().isTrigger);
+
+		// With the hurdle behind and only the post ahead, X jumps instead of vaulting again.
+		Until(() => Position.z > 12.8f, 20);
+		Run("key x");
+		Assert.Equal(new[] { "OnVault Vault1", "OnEndVault" }, recorder.heard);
+		Until(() => !Kinematics.IsOnGround, 3);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -231,6 +242,18 @@ public class MovesBasicTests : TestHost
 		Until(() => Kinematics.IsOnGround);
 		Assert.Equal(2, recorder.heard.Count);
 		Assert.True(Position.z < 29.75f);
+
+		// A box 2 high under a parent scaled to half height is a 1-high hurdle, vaulted as such.
+		PlayWith(s =>
+		{
+			GameObject group = SceneBuilder.Object("Hurdles", null, new Vector3(0, 0, 12));
+			Solid("Scaled", new Vector3(0, 1, 12), new Vector3(4, 2, 0.5f), false, PlayerSpecialMoves.VaultType.Vault1).transform.parent = group.transform;
+			group.transform.localScale = new Vector3(1, 0.5f, 1);
+		});
+		Run("down up");
+		Until(() => Position.z > 9.5f);
+		Run("key x");
+		Assert.Equal(new[] { "OnVault Vault1" }, recorder.heard);
 	}
 
 	[Fact]
@@ -358,5 +381,15 @@ public class MovesBasicTests : TestHost
 		Until(() => Kinematics.IsOnGround && Position.y < 0.15f);
 		Assert.True(Position.x > 1);
 		Assert.DoesNotContain("KEEP YOUR BALANCE", host.Screen());
+
+		// Quitting while on the beam, the new game runs as usual with no balance left over.
+		PlayWith(BalanceBeam);
+		Run("down up");
+		Until(() => Kinematics.IsBalancing);
+		Run("up up");
+		QuitAndPlayAgain();
+		Run("key up 50");
+		Assert.True(Position.z > 3, Position.ToString());
+		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 }

@@ -187,6 +187,15 @@ public class MovesObstacleTests : TestHost
 		Until(() => Kinematics.IsOnGround);
 		Assert.InRange(Position.y, 0f, 0.1f);
 		Assert.Equal(0, Heard("ArmEnergyEnded"));
+
+		// Quitting while on the ladder, the new game runs as usual.
+		Play(s => Ladder(s, true));
+		Run("down up");
+		Until(() => Kinematics.IsLadding);
+		Run("up up");
+		QuitAndPlayAgain();
+		Run("key up 50");
+		Assert.True(Position.z > 3, Position.ToString());
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -357,6 +366,13 @@ public class MovesObstacleTests : TestHost
 		Assert.False(zipline.sparkles.isPlaying || zipline.handlerSource.isPlaying);
 		Until(() => Kinematics.IsOnGround);
 		Assert.False(Kinematics.IsBalancing);
+
+		// Quitting on the zipline leaves no balance running to tip over in the new game.
+		Play(BuildZipline);
+		JumpInto(() => Kinematics.IsZiplining);
+		QuitAndPlayAgain();
+		Run("wait 100");
+		Assert.Equal(0, Heard("FallFromBalanceBar"));
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 

@@ -462,6 +462,15 @@ public class PresentationTests : TestHost
 		Assert.Equal(1f, rotor.volume);
 		Run("wait 50");
 		Assert.InRange(rotor.volume, 0.3f, 0.8f);
+
+		// Turning round, the model's rotation quaternion flips sign; the bands must not spin a full turn a frame.
+		Rigidbody bands = Scene.Player.transform.Find("bands_root").GetComponent<Rigidbody>();
+		Run("down down");
+		for (int i = 0; i < 100; i++)
+		{
+			Run("wait 1");
+			Assert.True(bands.angularVelocity.magnitude < 3, bands.angularVelocity.ToString());
+		}
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 }

@@ -39,6 +39,17 @@ public abstract class TestHost : IDisposable
 		Run("key space");
 	}
 
+	/// <summary>
+	/// Quits the running game through its popup and starts a new one, as Play does.
+	/// </summary>
+	protected void QuitAndPlayAgain()
+	{
+		Run("click btQuit");
+		Run("click btYes");
+		Run("click btPlaySP");
+		Run("key space");
+	}
+
 	protected void Save(int level, int totalScore)
 	{
 		PlayerPrefs.SetInt("cl", level);
