@@ -161,7 +161,7 @@ public class BalanceController : MonoBehaviour
 
             // The clamp above caps the drift, but the player shift can exceed the limit. Either
             // way, reaching ±max ends balance with a fall in the sign's direction.
-            if (abs >= max_balance_value)
+            else if (abs >= max_balance_value)
             {
                 StopBalance();
                 int direction = 1;

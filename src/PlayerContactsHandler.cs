@@ -171,7 +171,7 @@ public class PlayerContactsHandler : MonoBehaviour {
 		// Scales hit distance linearly into the prediction window, e.g. distance 0.5 of 1.0 with
 		// predictionTime 0.25 gives now + 0.125 s.
 		playerHit.collideEnterTime = playerIsMoving ? ( TimeManager.Instance.MasterSource.TotalTime + hit.distance * predictionTime / maxDistance ) : -1.0f;
-		float relDepth = playerHit.depths.End - playerHit.depths.Start;
+		float relDepth = Mathf.Max(0.0f, playerHit.depths.End - playerHit.depths.Start);
 		// Time spent crossing the box depth at maxVelocity, e.g. depth 2 at speed 4 adds 0.5 s.
 		playerHit.collideExitTime = playerIsMoving ? playerHit.collideEnterTime + relDepth / playerInputs.maxVelocity : -1.0f;
 		playerHit.distance = hit.distance;

@@ -313,9 +313,14 @@ public class PlayerKinematics : MonoBehaviour
 		// animation plays.
 		if (anims.IsLanding() && !this.superRunning) this.velocity *= crawling_min_speed;
 		
-		// During a trick the velocity before the trick is kept so OnEndTrickCamera can restore it.
+		// During a trick the velocity and vertical speed before it are kept so OnEndTrickCamera can
+		// restore them.
 		if (this.tricking) this.velocity *= 0.0f;
-		else this.prevTrickVelocity = this.velocity;
+		else
+		{
+			this.prevTrickVelocity = this.velocity;
+			this.prevTrickHeightSpeed = this.heightSpeed;
+		}
 		
 		if (this.superRunning)
 		{
@@ -445,10 +450,10 @@ public class PlayerKinematics : MonoBehaviour
 				vel = crawling_min_speed;
 			
 			this.velocity = new Vector3(0, 0, 1);
-			velDelta = new Vector3(0, 0, vel * deltaTime);
 			
 			if (gameManager.GameOverType == AC2_GameManager.GameOverTypes.Timeout)
 				vel = 0.0f;
+			velDelta = new Vector3(0, 0, vel * deltaTime);
 		}
 		else if (this.IsBalancing)
 		{
@@ -1213,8 +1218,6 @@ public class PlayerKinematics : MonoBehaviour
 		
 		this.OnGroundPropertiesChanged();
 		
-        cheatStartPosition = false;
-        
 		// For a respawn the nearest point behind the player in z is chosen; if none is behind, the
 		// earliest start point is used.
 		for (int i = 0; i < this.respawnPoints.transform.childCount; ++i)
@@ -1245,11 +1248,12 @@ public class PlayerKinematics : MonoBehaviour
 		}
 		
 		// The start position in the scene is used once, on the first reset only, when the flag is
-		// still set; it is cleared earlier in this method, so later resets ignore it.
+		// set; it is cleared here, so later resets ignore it.
 		if (this.cheatStartPosition && this.firstTimePositionCheat)
         {
             respawnPosition = this.startPlayerPositionCheat;
 			this.firstTimePositionCheat = false;
+            cheatStartPosition = false;
 			Debug.Log("CHEATING");
 		}
 		
