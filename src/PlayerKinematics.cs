@@ -1218,6 +1218,8 @@ public class PlayerKinematics : MonoBehaviour
 		
 		this.OnGroundPropertiesChanged();
 		
+        cheatStartPosition = false;
+        
 		// For a respawn the nearest point behind the player in z is chosen; if none is behind, the
 		// earliest start point is used.
 		for (int i = 0; i < this.respawnPoints.transform.childCount; ++i)
@@ -1247,13 +1249,12 @@ public class PlayerKinematics : MonoBehaviour
 			respawnPosition = respawnPositionInit;
 		}
 		
-		// The start position in the scene is used once, on the first reset only, when the flag is
-		// set; it is cleared here, so later resets ignore it.
+		// The developer start position in the scene would be used on the first reset only; the flag
+		// is cleared at the top of this method, which keeps it off.
 		if (this.cheatStartPosition && this.firstTimePositionCheat)
         {
             respawnPosition = this.startPlayerPositionCheat;
 			this.firstTimePositionCheat = false;
-            cheatStartPosition = false;
 			Debug.Log("CHEATING");
 		}
 		
