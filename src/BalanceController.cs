@@ -105,7 +105,7 @@ public class BalanceController : MonoBehaviour
                 {
                     vel = 1f;
                 }
-                // balanceMaxVel is recomputed here but not read in the code shown.
+                // balanceMaxVel is recomputed here but never read.
                 balanceMaxVel = 0.1f * inputs.maxVelocity + 0.55f * inputs.maxVelocity * vel;
             }
 
@@ -148,7 +148,7 @@ public class BalanceController : MonoBehaviour
             interfaces.UpdateBalanceBar((int)percentBalanceValue);
 
             // P2006
-            IsPlayerInYellowZone();
+            UpdateCurrentZone();
 
             // A timeout always drops the player toward the positive side.
             if (gameManager.GameOverType == AC2_GameManager.GameOverTypes.Timeout)
@@ -175,7 +175,7 @@ public class BalanceController : MonoBehaviour
         }
     }
 
-    protected void IsPlayerInYellowZone()
+    protected void UpdateCurrentZone()
     {
         float distance = Mathf.Abs(balanceBar.x);
         if (distance < green_zone_width)

@@ -107,8 +107,8 @@ public class HealthManager : MonoBehaviour
                 fakeBarMoving = true;
 
                 // Drain speed grows with the gap, e.g. gap 50: 10 + 50 × 0.2 = 20 per second.
-                float speedVariation = fakeHealthDropSpeed + (fakeHealthValue - healthValue) * fakeHealthDropFactor;
-                fakeHealthValue = Mathf.MoveTowards(fakeHealthValue, healthValue, speedVariation*dt);
+                float drainSpeed = fakeHealthDropSpeed + (fakeHealthValue - healthValue) * fakeHealthDropFactor;
+                fakeHealthValue = Mathf.MoveTowards(fakeHealthValue, healthValue, drainSpeed*dt);
 
                 if(fakeHealthValue <= healthValue)
                 {

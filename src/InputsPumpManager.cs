@@ -123,7 +123,7 @@ public class InputsPumpManager : MonoBehaviour
         if (currentTime - lastInputTime > tapMinDelay)
         {
             bool keyDown = false;
-            KeyCode? modif = null;
+            KeyCode? pressedKey = null;
             // Only the first listed key pressed this frame counts, so pressing two keys together
             // gives one tap.
             foreach(KeyCode code in checkKeys)
@@ -131,7 +131,7 @@ public class InputsPumpManager : MonoBehaviour
                 if (Input.GetKeyDown(code)) 
                 {
                     keyDown = true;
-                    modif = code;
+                    pressedKey = code;
                     break;
                 }
             }
@@ -147,7 +147,7 @@ public class InputsPumpManager : MonoBehaviour
                 bool newFreq = true;
 
                 // Handle the fact that the player might spam a single key instead of alternating between two
-				if(modif == lastKeyCode && mustAlternateKeys && checkKeys.Length > 1)
+				if(pressedKey == lastKeyCode && mustAlternateKeys && checkKeys.Length > 1)
                 {
                     increment -= increment * alternateKeysMalusFactor;
                     newFreq = true;
@@ -161,7 +161,7 @@ public class InputsPumpManager : MonoBehaviour
                     }
                 }
 
-                lastKeyCode = modif;
+                lastKeyCode = pressedKey;
 
                 pumpValue += increment;
                 // OnPumpValueMax is sent on each tap that reaches 1, including taps made while

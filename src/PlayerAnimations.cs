@@ -1104,7 +1104,6 @@ public class PlayerAnimations : MonoBehaviour
 
 		void OnBalanceStartExec( AnimationsFSM self, float time )
 		{
-			float dt = TimeManager.Instance.MasterSource.DeltaTime;
 			float balance = balanceController.BalanceValue;
 			float playerSpeed = balanceController.PlayerSpeed;
 			
@@ -1902,7 +1901,6 @@ public class PlayerAnimations : MonoBehaviour
 
 	void OnPlayerOnGround()
 	{
-		float inAirTime = TimeManager.Instance.MasterSource.TotalTime;
 		isOnGround = true;
 
 		// Touching the ground does not interrupt a grab start or a slide crash.

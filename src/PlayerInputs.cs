@@ -185,7 +185,7 @@ public class PlayerInputs : MonoBehaviour
 		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
 		
 		float vX = 1;
-		float vY = 1;
+		float vZ = 1;
 		
 		if(!pushRight)
 		{
@@ -194,12 +194,12 @@ public class PlayerInputs : MonoBehaviour
 		
 		if(pushBack)
 		{
-			vY = -1;
+			vZ = -1;
 		}
 		
 		
 		// This vector is not normalized, so its speed is 0.8 × √2 ≈ 1.13 × maxVelocity.
-		newDirection = new Vector3(vX, 0, vY);
+		newDirection = new Vector3(vX, 0, vZ);
 
 		wantedVelocity = newDirection * maxVelocity * 0.8f;
 		

@@ -204,10 +204,9 @@ public class PlayerKinematics : MonoBehaviour
 			LevelRoot.Instance.BroadcastMessage("OnSuperJump");
 		}
 			
-        SBS.Core.TimeSource timeSource = TimeManager.Instance.MasterSource;
 		// lastJumpTime gates OnActionButtonDown for 0.3 seconds and drives the short forward push
 		// while airborne in FixedUpdate.
-		this.lastJumpTime = timeSource.TotalTime;
+		this.lastJumpTime = TimeManager.Instance.MasterSource.TotalTime;
 	}
 	
 	private void Awake()
@@ -298,10 +297,10 @@ public class PlayerKinematics : MonoBehaviour
 		
 		// The double cross product projects the wanted velocity onto the ground plane; the input
 		// speed is then reapplied so slopes do not slow running.
-		Vector3 groundVel2 = Vector3.Cross(Vector3.Cross(this.groundNormal, this.velocity), this.groundNormal).normalized;
+		Vector3 groundDir = Vector3.Cross(Vector3.Cross(this.groundNormal, this.velocity), this.groundNormal).normalized;
 		
 		if (this.isOnGround)
-			this.velocity = groundVel2 * this.velocity.magnitude;
+			this.velocity = groundDir * this.velocity.magnitude;
 		
 		if (!this.isInSpecialGameplay())
 			this.velocity.y += this.heightSpeed + 0.5f * this.gravity * deltaTime; // integrazione verlet semplice
@@ -548,8 +547,7 @@ public class PlayerKinematics : MonoBehaviour
 			
 			// This assumes OnControllerColliderHit fired during the Move call that reported
 			// CollidedBelow.
-			GroundProperties properties = this.controllerColliderHit.collider.gameObject.GetComponent<GroundProperties>();
-			this.groundProperties		= properties;
+			this.groundProperties		= this.controllerColliderHit.collider.gameObject.GetComponent<GroundProperties>();
 		}
 		
 		if (!grabbing && !crawling && !climbing && !balancing && !ladding)
@@ -606,8 +604,7 @@ public class PlayerKinematics : MonoBehaviour
 						this.lastFallingPlatformTime = TimeManager.Instance.MasterSource.TotalTime;
 					}
 					
-					GroundProperties properties = rayhit.collider.gameObject.GetComponent<GroundProperties>();
-					this.groundProperties		= properties;
+					this.groundProperties		= rayhit.collider.gameObject.GetComponent<GroundProperties>();
 					
 					if (isClosest)
 					{
@@ -629,7 +626,7 @@ public class PlayerKinematics : MonoBehaviour
 				hitToCenter.Normalize();
 				// With no horizontal velocity the snap always applies; otherwise only when the hit
 				// lies against the movement direction.
-				bool isInFront = Vector3.Dot(hitToCenter, velF) < -1e-45f || Vector3.Dot(velF, velF) < float.Epsilon;
+				bool isInFront = Vector3.Dot(hitToCenter, velF) < -float.Epsilon || Vector3.Dot(velF, velF) < float.Epsilon;
 				hitToCenter *= 0.01f;
 				
 				if (this.activePlatform != null)
@@ -786,14 +783,13 @@ public class PlayerKinematics : MonoBehaviour
 		}
 		else
 		{			
-			Tuple<Vector3, Vector3> suorceTargetOffsets = new Tuple<Vector3, Vector3>(this.groundProperties.cameraSource, this.groundProperties.cameraTarget);
-			GameObject.FindGameObjectWithTag("MainCamera").SendMessage("InterpolateTo", suorceTargetOffsets);
+			Tuple<Vector3, Vector3> sourceTargetOffsets = new Tuple<Vector3, Vector3>(this.groundProperties.cameraSource, this.groundProperties.cameraTarget);
+			GameObject.FindGameObjectWithTag("MainCamera").SendMessage("InterpolateTo", sourceTargetOffsets);
 		}
 	}
 	
 	private void OnInstantHit(PlayerContactsHandler.Hit hit)
 	{
-		float playerHeight	= hit.heights.End - this.controller.height;
 		this.instantHit		= hit;
 		
 		// Ledge grab is checked only while airborne and free; the player is raised so the hands
@@ -804,12 +800,12 @@ public class PlayerKinematics : MonoBehaviour
 
 			if (this.grabType != GrabTypes.none)
 			{
-				float playerHalfHeight = hit.heights.End - 2.015f;
+				float raiseHeight = hit.heights.End - 2.015f;
 				if (this.grabType == GrabTypes.climb)
-					playerHalfHeight = hit.heights.End - 2.7f;
+					raiseHeight = hit.heights.End - 2.7f;
 				// The velocity points into the wall so Update turns the player to face it.
 				this.velocity	= -hit.normal;
-				this.transform.position += Vector3.up * playerHalfHeight;
+				this.transform.position += Vector3.up * raiseHeight;
 				
 				this.grabVelocity = this.velocity;
 				this.gameObject.SendMessage("OnGrab", this.instantHit.collider.gameObject.GetComponent<Obstacle>());

@@ -69,8 +69,6 @@ public class PlayerSpecialMoves : MonoBehaviour {
 		// This is how far the contact top is above the controller height; below 0.185 it counts as
 		// a perfect grab.
 		var playerHeight = hit.heights.End - controller.height;
-        var timer = TimeManager.Instance.MasterSource.TotalTime;
-		bool isInWidths = hit.widths.IsInRange(controller.center.x);
 
 		PlayerKinematics.GrabTypes grabType = PlayerKinematics.GrabTypes.none;
 		var obstacle = hit.collider.gameObject.GetComponent<Obstacle>();
