@@ -268,8 +268,6 @@ public class AC2_GameManager : MonoBehaviour
         {
             return;
         }
-		float totTime = TimeManager.Instance.MasterSource.TotalTime;
-		
 		if (firstFrame == true)
 		{
 			this.OnLevelStarted_Managers(new AC2_Interface.StartLevelMessage(this.interfaces.CurrentLevel, true));

@@ -507,9 +507,8 @@ public class AC2_Interface : FiniteStateMachine
     {
       if (langSelType == LangSelectorType.menu)
       {
-        // NotLangSelected actually returns true when some flag is hovered. So the menu closes on a
-        // click made while no flag, and not the main flag, is under the mouse.
-        if (!NotLangSelected() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible)
+        // The menu closes on a click made while no flag, and not the main flag, is under the mouse.
+        if (!IsAnyLangFlagHovered() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible)
         {
           mcFlagMenuAnim.gotoAndStop("end");
           mcFlagMenuAnim.visible = false;
@@ -518,7 +517,7 @@ public class AC2_Interface : FiniteStateMachine
     }
   }
 
-  private bool NotLangSelected()
+  private bool IsAnyLangFlagHovered()
   {
     bool flagSelected = false;
     for (int i = 0; i < mcLang.Length; i++)
@@ -1203,7 +1202,7 @@ public class AC2_Interface : FiniteStateMachine
     {
       if (langSelType == LangSelectorType.menu)
       {
-        if (!NotLangSelected() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible)
+        if (!IsAnyLangFlagHovered() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible)
         {
           mcFlagMenuAnim.gotoAndStop("end");
           mcFlagMenuAnim.visible = false;
@@ -1274,13 +1273,13 @@ public class AC2_Interface : FiniteStateMachine
 
     // The stored level still points at the level just finished, because NextLevel is called only
     // at the end of this method.
-    int currentLabel = playerData.GetCurrentLevel();
+    int finishedLevel = playerData.GetCurrentLevel();
     rewardCurrentLevel = playerData.GetCurrentLevel();
-    Debug.Log("CURRENTLEVEL FINISHED: " + currentLabel);
+    Debug.Log("CURRENTLEVEL FINISHED: " + finishedLevel);
     // The values 0 to 6 map onto three areas: levels 0-2 form the first area (shown as n/3), 3-4
     // the second and 5-6 the third (shown as n/2). At 2 and 4 a helicopter animation unlocks the
     // next area.
-    switch (currentLabel)
+    switch (finishedLevel)
     {
       case 0:
       case 1:     
@@ -1360,8 +1359,8 @@ public class AC2_Interface : FiniteStateMachine
         localizationUtils.AddTranslationText(mcLevel3.getChildByName<TextField>("tfLevelLabel"), "{reward_artic_completed}");
         break;
     }
-    // Each label is centred on its own height and then raised by 45. The frame scripts at 1260 and
-    // 1289 repeat this after they swap the text, because the new text can change the height.
+    // Each label is centred on its own height and then raised by 45. The two helicopter frame
+    // scripts above repeat this after they swap the text, because the new text can change the height.
     mcLevel1.getChildByName<TextField>("tfLevelLabel").y = -mcLevel1.getChildByName<TextField>("tfLevelLabel").height*0.5f -45;
     mcLevel2.getChildByName<TextField>("tfLevelLabel").y = -mcLevel2.getChildByName<TextField>("tfLevelLabel").height*0.5f -45;
     mcLevel3.getChildByName<TextField>("tfLevelLabel").y = -mcLevel3.getChildByName<TextField>("tfLevelLabel").height*0.5f -45;
@@ -1373,7 +1372,7 @@ public class AC2_Interface : FiniteStateMachine
     // 20 = 240 points.
     int totalTimeScore = ((int)gameTime)*20;
     // Energy bonus is the health percentage times 10, so 75% health gives 750 points.
-    int totalHealthScore = (int)gameHealth*10;
+    int totalHealthScore = gameHealth*10;
     // This local shadows the field of the same name; the 500 bonus below adds to this copy only.
     // Example: score 1000, 12 s, 75% gives 1000 + 240 + 750 = 1990.
     int totalGameScore = gameScore+totalTimeScore+totalHealthScore;
@@ -1463,14 +1462,14 @@ public class AC2_Interface : FiniteStateMachine
     localizationUtils.AddTranslationText(tfTotalScoreLabel, "{reward_total_score}");
     tfTotalScore.text = gameManager.Score.ToString();
 
-    int sm = gameManager.Score;
+    int attemptScore = gameManager.Score;
     // The score shown is this attempt's score. The interface score is then restored to the stored
     // total, so a retry starts from the saved progress.
     gameManager.Score = playerData.GetTotalScore();
     btTryAgain.visible = false;
     btMenu.visible = false;
 
-    GameObject.FindGameObjectWithTag("GameManagers").SendMessage("SaveHighscore", sm);
+    GameObject.FindGameObjectWithTag("GameManagers").SendMessage("SaveHighscore", attemptScore);
   }
   private void OnNegRewardExec(FiniteStateMachine.FSMObject self, float time)
   {
@@ -1513,14 +1512,14 @@ public class AC2_Interface : FiniteStateMachine
 
     btPlayAgain = mcPopupOffgame.getChildByName<MovieClip>("btPlayAgain");
     localizationUtils.AddTranslationButton(btPlayAgain, "{play_again}", LocalizedButton.Alignment.left, buttonsTextColor, true);
-    int sm = gameManager.Score;
-    // Progress is cleared before the highscore is sent; sm keeps the final score.
+    int finalScore = gameManager.Score;
+    // Progress is cleared before the highscore is sent; finalScore keeps the final score.
     playerData.Reset();
     playerData.Save();
     btPlayAgain.visible = false;
     btMenu.visible = false;
 
-    GameObject.FindGameObjectWithTag("GameManagers").SendMessage("SaveHighscore", sm);
+    GameObject.FindGameObjectWithTag("GameManagers").SendMessage("SaveHighscore", finalScore);
   }
   private void OnFinalRewardExec(FiniteStateMachine.FSMObject self, float time)
   {
@@ -1818,9 +1817,9 @@ public class AC2_Interface : FiniteStateMachine
   {
     if(flyiersList.Count > 0)
     {
-      foreach(MovieClip op in flyiersList)
+      foreach(MovieClip flyier in flyiersList)
       {
-        op.stop();
+        flyier.stop();
       }
     }
   }
@@ -1829,9 +1828,9 @@ public class AC2_Interface : FiniteStateMachine
   {
     if(flyiersList.Count > 0)
     {
-      foreach(MovieClip op in flyiersList)
+      foreach(MovieClip flyier in flyiersList)
       {
-        op.play();
+        flyier.play();
       }
     }
   }
@@ -1955,7 +1954,7 @@ public class AC2_Interface : FiniteStateMachine
 
       // Drops are capped at 6 live ones. StopDrops lowers the count when an animation ends.
       if(dropsCounter < 6)
-        CreateMudDrop((int)UnityEngine.Random.Range(0, Screen.width), (int)UnityEngine.Random.Range(0,Screen.height));
+        CreateMudDrop(UnityEngine.Random.Range(0, Screen.width), UnityEngine.Random.Range(0,Screen.height));
     }
 
     //  IF IS IN MUD DISABLE THE BAR
@@ -1964,7 +1963,7 @@ public class AC2_Interface : FiniteStateMachine
       if(dropsCounter < 6)
       {
         for(int i=0; i<3 && dropsCounter < 6;i++)
-          CreateMudDrop((int)UnityEngine.Random.Range(0, Screen.width), (int)UnityEngine.Random.Range(0,Screen.height));
+          CreateMudDrop(UnityEngine.Random.Range(0, Screen.width), UnityEngine.Random.Range(0,Screen.height));
       }
       mcScreenDirt.alpha = mudFactor;
     }
@@ -2104,10 +2103,10 @@ public class AC2_Interface : FiniteStateMachine
     //show in ingame popup, visto che _anchE_ il tutorial online ha la sua barra di navigazione
     ShowPopup("tutorial");
     startPlayerPositionZ = player.transform.position.z;
-    GameObject levelEndTransform = GameObject.FindGameObjectWithTag("LevelEnd");
-    if(levelEndTransform != null)
+    GameObject levelEnd = GameObject.FindGameObjectWithTag("LevelEnd");
+    if(levelEnd != null)
     {
-      finalPlayerPositionZ = levelEndTransform.transform.position.z;
+      finalPlayerPositionZ = levelEnd.transform.position.z;
     }
     else
       finalPlayerPositionZ = 100000;
@@ -2213,10 +2212,10 @@ public class AC2_Interface : FiniteStateMachine
     // away.
     if(flyiersList.Count > 0)
     {
-      foreach(MovieClip op in flyiersList)
+      foreach(MovieClip flyier in flyiersList)
       {
-        op.visible = false;
-        stage.removeChild(op);
+        flyier.visible = false;
+        stage.removeChild(flyier);
       }
     }
     flyiersList.Clear();

@@ -75,7 +75,7 @@ public class AC2_SoundsManager : MonoBehaviour
 	
 	protected bool ingameSoundsEnabled;
 	
-	protected AC2_Interface fkInterface;
+	protected AC2_Interface interfaces;
 	protected AC2_GameManager gameManager;
 	
 	protected  bool fadeIntro;
@@ -251,30 +251,30 @@ public class AC2_SoundsManager : MonoBehaviour
 	protected void PlayGameSound(AudioClip gameClip)
 	{
 		
-		AudioSource g = FreeAudioSource(gameSoundsSources);
-		if(g != null)
+		AudioSource freeSource = FreeAudioSource(gameSoundsSources);
+		if(freeSource != null)
 		{
-			g.clip = gameClip;
-			SoundsManager.Instance.PlaySource(g);
+			freeSource.clip = gameClip;
+			SoundsManager.Instance.PlaySource(freeSource);
 		}
 	}
 
 	protected void PlayGeneralGameSound(GeneralGameSounds soundType)
 	{
 		
-		AudioSource g = FreeAudioSource(gameSoundsSources);
-		if(g != null)
+		AudioSource freeSource = FreeAudioSource(gameSoundsSources);
+		if(freeSource != null)
 		{
 			switch(soundType)
 			{
 				case GeneralGameSounds.hurry_up: 
-					g.clip = hurryUp;
+					freeSource.clip = hurryUp;
 					break;
 				default:
 					return;
 			}
 			
-			SoundsManager.Instance.PlaySource(g);
+			SoundsManager.Instance.PlaySource(freeSource);
 		}
 		
 	}
@@ -406,13 +406,12 @@ public class AC2_SoundsManager : MonoBehaviour
 		// Needs objects tagged "GameManagers" and "MainCamera". Update reads gameManager every
 		// frame.
 		gameManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<AC2_GameManager>();
-		fkInterface = GameObject.FindGameObjectWithTag("Interface").GetComponent<AC2_Interface>();
+		interfaces = GameObject.FindGameObjectWithTag("Interface").GetComponent<AC2_Interface>();
 	}
 	
 	protected void Update()
 	{
 		
-		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
 		float deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
 		
 		if(fadeOutMusic)
