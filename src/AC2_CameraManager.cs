@@ -346,11 +346,11 @@ public class AC2_CameraManager : MonoBehaviour
 	/// Captures the pose before switching state, so the interpolator blends from where the camera
 	/// actually was.
 	/// </summary>
-	public void StartInterpolation(CamStates camState, float interTime)
+	public void StartInterpolation(CamStates camState, float interpSpeed)
 	{
 		Vector3 startPos = base.gameObject.transform.position;
 		Quaternion startRot = base.gameObject.transform.rotation;
 		this.camFsm.State = (int)camState;
-		this.cameraInterpolator.StartInterpolation(startPos, startRot, interTime);
+		this.cameraInterpolator.StartInterpolation(startPos, startRot, interpSpeed);
 	}
 }

@@ -214,9 +214,6 @@ public class AC2_CameraStates : MonoBehaviour
 		{
 			return;
 		}
-		float totTime = TimeManager.Instance.MasterSource.TotalTime;
-		float delta = Time.deltaTime;
-		
 		this.transform.position = this.slideShowRefAnim.transform.position;
 		this.transform.rotation = this.slideShowRefAnim.transform.localRotation;
 		

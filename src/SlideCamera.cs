@@ -23,8 +23,6 @@ public class SlideCamera : MonoBehaviour {
 	}
 	
 	public void OnSlideCameraExec(float time) {
-		float dt = Time.fixedDeltaTime;
-		
 		transform.position = player.transform.position + sourceOffset;
 		transform.LookAt(player.transform.position + targetOffset, Vector3.up);
 		

@@ -20,14 +20,12 @@ public class SuperRunCamera : MonoBehaviour {
 	}
 
 	public void OnSuperRunCameraExec(float time) {
-		float dt = Time.deltaTime;
 		float t = TimeManager.Instance.MasterSource.TotalTime;
-		float currT = t - stateEnterTime;
 
 		float wobbleAmplitude = 0.9f;
 		float wobbleFrequency = 26.0f;
 
-		// Uses absolute time t, not currT. With amplitude 0.9 degrees and 26 rad/s, the roll
+		// Uses absolute time t, not the time since the state began. With amplitude 0.9 degrees and 26 rad/s, the roll
 		// cycles about 4.1 times per second.
 		float zAngle = wobbleAmplitude * Mathf.Sin(t * wobbleFrequency);
 
@@ -37,8 +35,7 @@ public class SuperRunCamera : MonoBehaviour {
 		// LookAt resets rotation every step, so the roll never builds up. In the air the camera is
 		// simply level.
 		if (kinematics.IsOnGround) {
-			Quaternion rotX = Quaternion.AngleAxis(zAngle, Vector3.forward);
-			transform.rotation *= rotX;
+			transform.rotation *= Quaternion.AngleAxis(zAngle, Vector3.forward);
 		}
 	}
 

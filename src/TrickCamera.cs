@@ -64,8 +64,7 @@ public class TrickCamera : MonoBehaviour {
 		bigAirAngle = Mathf.Clamp(bigAirAngle, 0.0f, 360.0f);
 		
 		Quaternion rot = Quaternion.AngleAxis(-bigAirAngle, Vector3.up);
-		Vector3 toPlayerRot = toPlayerAtStart;
-		toPlayerRot = rot * toPlayerRot;
+		Vector3 toPlayerRot = rot * toPlayerAtStart;
 		
 		// Under 300 degrees the camera sinks 2 units per second from 0. After that it climbs back
 		// up.
