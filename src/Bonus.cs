@@ -81,7 +81,6 @@ public class Bonus : MonoBehaviour {
 	void Update ()
     {
         float currentTime = TimeManager.Instance.MasterSource.TotalTime;
-        float dt = TimeManager.Instance.MasterSource.DeltaTime;
 
         float localTime = TimeManager.Instance.MasterSource.TotalTime - startTime;
         // With the defaults, the offset swings ±0.06 over a period of 2π/5 ≈ 1.26 s.

@@ -10,13 +10,7 @@ public class DustFxBehaviour : MonoBehaviour
 	/// </summary>
 	void PlayDustFx() {
 		if (dustFx != null) {
-			GameObject fxPref = this.dustFx as GameObject;
-			
-			if (null == fxPref) {
-				return;
-			}
-			
-			GameObject fxGO = GameObject.Instantiate(fxPref) as GameObject;
+			GameObject fxGO = GameObject.Instantiate(this.dustFx) as GameObject;
 			
 			Transform fx = fxGO.transform;
 			fx.position = this.gameObject.transform.position;

@@ -116,17 +116,15 @@ public class GlassesBehaviour : MonoBehaviour
         }
 	}
 
-	void PlayGlassFx(Transform colliderPos)
+	void PlayGlassFx(Transform hitTransform)
 	{
-	    GameObject  _glassFx = glassFx;
-
-    	if(null == _glassFx) return;
+    	if(null == glassFx) return;
     	
-    	GameObject go = Object.Instantiate(_glassFx) as GameObject;
+    	GameObject go = Object.Instantiate(glassFx) as GameObject;
     	
     	Transform t = go.transform;
-    	t.position = colliderPos.position + new Vector3(0.0f, 1.0f, 0.0f);
-    	t.forward = colliderPos.forward;
+    	t.position = hitTransform.position + new Vector3(0.0f, 1.0f, 0.0f);
+    	t.forward = hitTransform.forward;
     	 
     	// The effect instance removes itself after 5 seconds.
     	Object.Destroy(go, 5.0f);

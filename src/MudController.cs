@@ -88,13 +88,13 @@ public class MudController : MonoBehaviour
 		
 		// The ray is cast upward from the feet, so it hits the mud surface from below; the hit
 		// distance is how far the feet sit under that surface.
-		RaycastHit[] ray = Physics.RaycastAll( new Ray( rayStart, Vector3.up ), distRay, mask );
+		RaycastHit[] hits = Physics.RaycastAll( new Ray( rayStart, Vector3.up ), distRay, mask );
 
 		RaycastHit closestMudHit = new RaycastHit();
 		closestMudHit.distance = float.MaxValue;
 		bool foundHit = false;
 		
-		foreach( RaycastHit hit in ray )
+		foreach( RaycastHit hit in hits )
 		{
 			//	ignore non-collisions and choose the lesser
 			if( hit.distance < distRay &&
@@ -174,15 +174,11 @@ public class MudController : MonoBehaviour
 	{
 		if( null != mudFx )
 		{
-			GameObject fXobject = mudFx;
-			if( null != fXobject )
-			{
-				Transform projectileFXreference = ( GameObject.Instantiate( fXobject ) as GameObject ).transform;
-				projectileFXreference.position = fXpos;
-				// Each splash is destroyed after 5 seconds so repeated ticks do not pile up
-				// objects.
-				GameObject.Destroy( projectileFXreference.gameObject, 5f );
-			}
+			Transform fxTransform = ( GameObject.Instantiate( mudFx ) as GameObject ).transform;
+			fxTransform.position = fXpos;
+			// Each splash is destroyed after 5 seconds so repeated ticks do not pile up
+			// objects.
+			GameObject.Destroy( fxTransform.gameObject, 5f );
 		}
 	}
 }

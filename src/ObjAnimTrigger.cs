@@ -41,12 +41,12 @@ public class ObjAnimTrigger :MonoBehaviour {
 		{
 			// OnReset rewinds the first frame of animToPlay, samples it and stops it, so the object is
 			// back in its start pose before the idle clip (a helicopter's helic_stay) takes over.
-			Animation animoToAnim = objectToAnim.GetComponent<Animation>();
-			animoToAnim.Play(animToPlay);
-			animoToAnim[animToPlay].normalizedTime = 0.00f;
-			animoToAnim.Sample();
-			animoToAnim.Stop(animToPlay);
-			animoToAnim.Play("helic_stay");
+			Animation animComp = objectToAnim.GetComponent<Animation>();
+			animComp.Play(animToPlay);
+			animComp[animToPlay].normalizedTime = 0.00f;
+			animComp.Sample();
+			animComp.Stop(animToPlay);
+			animComp.Play("helic_stay");
 		}
 	}
 		

@@ -70,17 +70,16 @@ public class Obstacle : MonoBehaviour
 
     void OnTriggerEnter(Collider collider)
     {
-        PlayerKinematics kinematics = collider.gameObject.GetComponent<PlayerKinematics>();
     }
 
     void OnTriggerExit(Collider other)
     {
-        PlayerKinematics CharacterController = other.gameObject.GetComponent<PlayerKinematics>();
+        PlayerKinematics kinematics = other.gameObject.GetComponent<PlayerKinematics>();
 
-        if (CharacterController != null && CharacterController.IsVaulting)
+        if (kinematics != null && kinematics.IsVaulting)
         {
             // A player that leaves the trigger mid-vault is told the vault has ended.
-            CharacterController.gameObject.SendMessage("OnEndVault");
+            kinematics.gameObject.SendMessage("OnEndVault");
         }
     }
     void FallInSeconds(float seconds)

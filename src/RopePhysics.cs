@@ -179,11 +179,11 @@ public class RopePhysics : MonoBehaviour
 		for(int i = 0, l = particles.Length; i < l; i++)
         {
 			VerletParticle p = particles[i];
-			Vector3 newpos = p.x1;
+			Vector3 prevPos = p.x1;
 			p.x1 = p.x0;
 			// Verlet step: new position = current + (current − previous) × drag + acceleration ×
 			// dt². Velocity is implicit in the two stored positions.
-			p.x0 += (p.x0 - newpos) * dragCoef + p.f*p.oneOverMass * dt*dt;
+			p.x0 += (p.x0 - prevPos) * dragCoef + p.f*p.oneOverMass * dt*dt;
 			// Forces are reset to gravity after use, so constraint forces only last one substep.
 			p.f = Vector3.up * gravity * p.m;
 			particles[i] = p;
@@ -213,9 +213,9 @@ public class RopePhysics : MonoBehaviour
 			float err = d - c.d;
 			// A spring force proportional to stretch, minus a damping term from each particle's
 			// implicit velocity (displacement / dt).
-			float targetV = err * c.k;
-			a.f += n*targetV - v0*oneOverDt * c.c;
-			b.f -= n*targetV + v1*oneOverDt * c.c;
+			float springForce = err * c.k;
+			a.f += n*springForce - v0*oneOverDt * c.c;
+			b.f -= n*springForce + v1*oneOverDt * c.c;
 			// Beyond ±maxError the pair is moved directly, half each, so the length error never
 			// exceeds maxError regardless of the spring strength.
 			if(err < -maxError) {
