@@ -26,7 +26,7 @@ public class SceneBuilder
 
 	/// <summary>
 	/// A fresh engine with the level loaded and the builder registered as the scene loader; extra
-	/// adds to each scene what a job needs, before the scene's scripts wake.
+	/// adds to each scene what a test needs, before the scene's scripts wake.
 	/// </summary>
 	public static SceneBuilder Start(string levelName, Action<SceneBuilder> extra)
 	{

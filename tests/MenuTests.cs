@@ -35,14 +35,14 @@ public class MenuTests : TestHost
 		string screen = Run("click btPlaySP");
 		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
 		Assert.Equal(0, PlayerPrefs.GetInt("cl", -1));
-		Assert.Equal(AC2_CameraManager.CamStates.slideshow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.slideshow, CamState);
 		Assert.Contains("tfTime: 02:00:00", screen);
 		Run("wait 25");
 		Assert.Equal(120f, Game.GameplayTime);
 
 		screen = Run("key space");
 		Run("wait 50");
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		Assert.InRange(Game.GameplayTime, 118.9f, 119.1f);
 		Assert.Contains("tfScore: 0", screen);
 		Assert.Contains("tfCamp: 1", screen);
@@ -118,7 +118,7 @@ public class MenuTests : TestHost
 		Run("click btPlaySP");
 		Run("click btPlayTutorial");
 		Run("wait 50");
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		Assert.True(Game.GameplayTime < 120f);
 	}
 
@@ -227,7 +227,7 @@ public class MenuTests : TestHost
 		Run("wait 420");
 		Run("key space");
 		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
-		Assert.Equal(AC2_CameraManager.CamStates.slideshow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.slideshow, CamState);
 	}
 
 	[Fact]

@@ -362,10 +362,10 @@ public class MovesBasicTests : TestHost
 		Assert.Equal(0.5f, Position.y, 3);
 		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
 		// A crate leaving the bar's box neither ends the bar's camera nor throws.
-		Until(() => Camera == AC2_CameraManager.CamStates.obstacleCamera);
+		Until(() => CamState == AC2_CameraManager.CamStates.obstacleCamera);
 		crate.transform.position += Vector3.right * 5;
 		Run("wait 1");
-		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, CamState);
 		Assert.Contains("KEEP YOUR BALANCE", host.Screen());
 		Assert.Equal(0, EngineHost.ErrorCount);
 

@@ -96,7 +96,7 @@ public class MovesObstacleTests : TestHost
 		Run("up up");
 		Run("wait 40");
 		Near(new Vector3(0, 0, 9.75f), Position, 0.01f);
-		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, CamState);
 
 		// Climbing only lasts while X is pumped; without it the player slips back down.
 		for (int i = 0; i < 20; i++) Run("key x 2");
@@ -113,7 +113,7 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(1, Heard("OnFinished"));
 		Assert.Equal(AC2_GameManager.GameOverTypes.Finished, Game.GameOverType);
 		Assert.Equal(PlayerAnimations.AnimState.HappySad, Kinematics.GetComponent<PlayerAnimations>().FSMState);
-		Assert.Equal(AC2_CameraManager.CamStates.happy, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.happy, CamState);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -152,7 +152,7 @@ public class MovesObstacleTests : TestHost
 		// A crate leaving the ladder's box neither ends the ladder's camera nor throws.
 		crate.transform.position += Vector3.right * 5;
 		Run("wait 1");
-		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.obstacleCamera, CamState);
 		Assert.Equal(0, EngineHost.ErrorCount);
 
 		for (int i = 0; i < 20; i++)
@@ -169,7 +169,7 @@ public class MovesObstacleTests : TestHost
 		Assert.Equal(1, Heard("ArmEnergyEnded"));
 		Until(() => Kinematics.IsOnGround);
 		Assert.InRange(Position.y, 0f, 0.1f);
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -365,7 +365,7 @@ public class MovesObstacleTests : TestHost
 		Until(() => !Kinematics.IsZiplining);
 		Assert.Equal(1, Heard("FallFromBalanceBar"));
 		Assert.Equal(1, Heard("OnFinishZipline"));
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		float z = handle.position.z;
 		Assert.InRange(z, 10.5f, 20f);
 		Run("wait 20");

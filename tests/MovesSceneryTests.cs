@@ -11,7 +11,7 @@ using Xunit;
 public class MovesSceneryTests : TestHost
 {
 	/// <summary>
-	/// Notes the messages of these jobs that reach its object, in order.
+	/// Notes the messages of these tests that reach its object, in order.
 	/// </summary>
 	class Recorder : MonoBehaviour
 	{
@@ -96,7 +96,7 @@ public class MovesSceneryTests : TestHost
 		float z = At.z;
 		Run("wait 40");
 		Assert.True(At.z - z > 10f);
-		Assert.Equal(AC2_CameraManager.CamStates.superRun, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.superRun, CamState);
 		Run("key left 10");
 		Assert.True(At.x < -0.2f);
 
@@ -106,7 +106,7 @@ public class MovesSceneryTests : TestHost
 		Assert.InRange(At.z, 70f, 100f);
 		Assert.InRange(At.y, -0.05f, 0.2f);
 		Assert.False(Kinematics.IsSuperRunning);
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		Assert.Equal(new[] { "OnSuperJump", "OnEndSuperRun" }, Recorder.Heard);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
@@ -383,7 +383,7 @@ public class MovesSceneryTests : TestHost
 		Assert.True(helicopter.GetComponent<Animation>().IsPlaying("helic_go1"));
 		Assert.Equal(0.8f, helicopter.GetComponent<Animation>()["helic_go1"].speed);
 		Assert.True(helicopter.GetComponent<AudioSource>().pitch > 1f);
-		Assert.Equal(AC2_CameraManager.CamStates.finalCamera, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.finalCamera, CamState);
 		Assert.Equal(AC2_GameManager.GameOverTypes.Finished, Game.GameOverType);
 		Quaternion turning = Scene.MainCamera.transform.rotation;
 		Run("wait 50");

@@ -96,7 +96,7 @@ public class PresentationTests : TestHost
 		Start();
 		Transform show = GameObject.FindGameObjectWithTag("SlideshowRef").transform;
 		Run("click btPlaySP");
-		Assert.Equal(Cams.slideshow, Camera);
+		Assert.Equal(Cams.slideshow, CamState);
 		Assert.Equal(show.position, Cam.transform.position);
 		List<string> played = new List<string>();
 		for (int i = 0; i < 400; i++)
@@ -113,13 +113,13 @@ public class PresentationTests : TestHost
 
 		Run("key space");
 		Run("wait 10");
-		Assert.Equal(Cams.follow, Camera);
+		Assert.Equal(Cams.follow, CamState);
 		Near(FollowOffset, Offset);
 		RunTo(57);
 		Run("key x");
-		RunUntil(() => Camera != Cams.follow);
+		RunUntil(() => CamState != Cams.follow);
 		Run("up up");
-		Assert.Equal(Cams.happy, Camera);
+		Assert.Equal(Cams.happy, CamState);
 		Assert.True(Scene.Player.transform.position.z > 118);
 		Assert.Contains("posJingle", Sounds(Cam));
 		Vector3 pole = Scene.Player.transform.position + new Vector3(1.5f, 3, 1.5f);
@@ -141,9 +141,9 @@ public class PresentationTests : TestHost
 	{
 		Play(s => Wire(12));
 		InterpolateState blend = Cam.GetComponent<InterpolateState>();
-		RunUntil(() => Camera != Cams.follow);
+		RunUntil(() => CamState != Cams.follow);
 		Run("up up");
-		Assert.Equal(Cams.interpolate, Camera);
+		Assert.Equal(Cams.interpolate, CamState);
 		Assert.Equal((int)Cams.obstacleCamera, blend.NextStateId);
 		Assert.Equal(0.55f, blend.InterpolateInTime);
 		Vector3 target = new Vector3(3, 2, -2);
@@ -151,17 +151,17 @@ public class PresentationTests : TestHost
 		Run("wait 14");
 		Assert.InRange(Vector3.Distance(target, Offset) / start, 0.3f, 0.7f);
 		Run("wait 12");
-		Assert.Equal(Cams.interpolate, Camera);
+		Assert.Equal(Cams.interpolate, CamState);
 		Run("wait 3");
-		Assert.Equal(Cams.obstacleCamera, Camera);
+		Assert.Equal(Cams.obstacleCamera, CamState);
 		Near(target, Offset);
 
-		for (int i = 0; i < 100 && Camera == Cams.obstacleCamera; i++) Pump();
-		Assert.Equal(Cams.interpolate, Camera);
+		for (int i = 0; i < 100 && CamState == Cams.obstacleCamera; i++) Pump();
+		Assert.Equal(Cams.interpolate, CamState);
 		Assert.Equal((int)Cams.follow, blend.NextStateId);
 		Assert.Equal(0.3f, blend.InterpolateInTime);
 		Run("wait 16");
-		Assert.Equal(Cams.follow, Camera);
+		Assert.Equal(Cams.follow, CamState);
 		Near(FollowOffset, Offset);
 	}
 

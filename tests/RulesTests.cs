@@ -42,7 +42,7 @@ public class RulesTests : TestHost
 	public void EachLevelHasItsTimeLimit()
 	{
 		int[] limits = { 120, 120, 110, 110, 90, 120, 120 };
-		for (int level = 1; level <= 7; level++)
+		for (int level = 1; level <= AC2_Interface.LevelsCount; level++)
 		{
 			Save(level - 1, 0);
 			Start();
@@ -70,7 +70,7 @@ public class RulesTests : TestHost
 		Assert.Single(EngineHost.Log.FindAll(line => line == "HURRY UP!"));
 		Assert.Equal(new[] { "OnTimeout" }, recorder.heard);
 		Assert.Equal(AC2_GameManager.GameOverTypes.Timeout, Game.GameOverType);
-		Assert.Equal(AC2_CameraManager.CamStates.happy, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.happy, CamState);
 		Run("wait 140");
 		Assert.Equal(AC2_Interface.IngamePage, Ui.State);
 		Run("wait 20");
@@ -193,7 +193,7 @@ public class RulesTests : TestHost
 		RunUntil(() => recorder.heard.Contains("OnRespawn"), 200);
 		Near(new Vector3(0, 0.5f, 40), Scene.Player.transform.position);
 		Assert.InRange(Game.GameplayTime, time - 6.5f, time - 5f);
-		Assert.Equal(AC2_CameraManager.CamStates.follow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.follow, CamState);
 		Run("wait 30");
 		Run("key up 20");
 		Assert.True(Scene.Player.transform.position.z > 40.5f);
@@ -222,7 +222,7 @@ public class RulesTests : TestHost
 		Run("up up");
 		Assert.Equal(AC2_GameManager.GameOverTypes.Finished, Game.GameOverType);
 		Run("wait 5");
-		Assert.Equal(AC2_CameraManager.CamStates.happy, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.happy, CamState);
 		Assert.True(Find<PlayerAnimations>("Player").isPlayingHappy);
 		Run("wait 140");
 		Assert.DoesNotContain("GoToReward", recorder.heard);
@@ -245,7 +245,7 @@ public class RulesTests : TestHost
 		Near(new Vector3(0, 0.5f, 0), Scene.Player.transform.position);
 		Assert.Equal(100f, Find<HealthManager>("Player").HealthValue);
 		Assert.True(Scene.Bonus.GetComponent<Bonus>().bonusGO.renderer.enabled);
-		Assert.Equal(AC2_CameraManager.CamStates.slideshow, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.slideshow, CamState);
 		Assert.Equal(AC2_GameManager.GameOverTypes.None, Game.GameOverType);
 	}
 
@@ -290,6 +290,6 @@ public class RulesTests : TestHost
 		Assert.Equal(0, EngineHost.ErrorCount);
 		Run("key 6");
 		Assert.Contains("ON BalanceEnd ENTER", EngineHost.Log);
-		Assert.Equal(AC2_CameraManager.CamStates.interpolate, Camera);
+		Assert.Equal(AC2_CameraManager.CamStates.interpolate, CamState);
 	}
 }

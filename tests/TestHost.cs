@@ -70,7 +70,7 @@ public abstract class TestHost : IDisposable
 	protected AC2_Interface Ui { get { return Find<AC2_Interface>("Interface"); } }
 	protected AC2_GameManager Game { get { return Find<AC2_GameManager>("GameManagers"); } }
 	protected PlayerKinematics Kinematics { get { return Find<PlayerKinematics>("Player"); } }
-	protected AC2_CameraManager.CamStates Camera { get { return Find<AC2_CameraManager>("MainCamera").CamState; } }
+	protected AC2_CameraManager.CamStates CamState { get { return Find<AC2_CameraManager>("MainCamera").CamState; } }
 	protected SBS.Core.TimeSource Clock { get { return TimeManager.Instance.MasterSource; } }
 
 	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)

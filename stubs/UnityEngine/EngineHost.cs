@@ -217,18 +217,18 @@ namespace UnityEngine
 				coroutines.Remove(c);
 				return;
 			}
-			object y = c.routine.Current;
-			c.waitFor = y;
-			c.resumeFrame = endOfFrame || !(y is WaitForEndOfFrame) ? Time.frameCount + 1 : Time.frameCount;
+			object yielded = c.routine.Current;
+			c.waitFor = yielded;
+			c.resumeFrame = endOfFrame || !(yielded is WaitForEndOfFrame) ? Time.frameCount + 1 : Time.frameCount;
 		}
 
 		static bool Ready(Coroutine c)
 		{
-			object y = c.waitFor;
-			if (y is WaitForEndOfFrame) return endOfFrame && Time.frameCount >= c.resumeFrame;
+			object yielded = c.waitFor;
+			if (yielded is WaitForEndOfFrame) return endOfFrame && Time.frameCount >= c.resumeFrame;
 			if (endOfFrame) return false;
-			if (y is AsyncOperation) return ((AsyncOperation)y).isDone;
-			if (y is WWW) return ((WWW)y).isDone;
+			if (yielded is AsyncOperation) return ((AsyncOperation)yielded).isDone;
+			if (yielded is WWW) return ((WWW)yielded).isDone;
 			return Time.frameCount >= c.resumeFrame;
 		}
 
