@@ -25,8 +25,8 @@ public class SuperRunCamera : MonoBehaviour {
 		float wobbleAmplitude = 0.9f;
 		float wobbleFrequency = 26.0f;
 
-		// Uses absolute time t, not the time since the state began. With amplitude 0.9 degrees and 26 rad/s, the roll
-		// cycles about 4.1 times per second.
+		// Uses absolute time t, not the time since the state began. With amplitude 0.9 degrees and
+		// 26 rad/s, the roll cycles about 4.1 times per second.
 		float zAngle = wobbleAmplitude * Mathf.Sin(t * wobbleFrequency);
 
 		transform.position = player.transform.position + sourceOffset ;
